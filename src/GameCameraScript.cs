@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class GameCameraScript : MonoBehaviour {
+
+
+	/// <summary>
+	/// Only the character raises event_characterHitCamera; other colliders are ignored.
+	/// </summary>
+	void OnTriggerEnter (Collider collider) {
+
+		if (collider.gameObject.tag.Equals(Constants.TAG__CHARACTER)) {
+			EventManagerScript.Instance.TriggerEvent ("event_characterHitCamera",collider.gameObject);
+		}
+
+	}
+
+}

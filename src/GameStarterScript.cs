@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class GameStarterScript : MonoBehaviour
+{
+	void Awake() {
+		Singleton<GameManager>.Instance.Initialize();
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class LogBodyScript : MonoBehaviour
+{
+
+	void OnTriggerEnter(Collider other) {
+		if(other.gameObject.tag == Constants.TAG__CHARACTER) {
+			Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterHitLog", gameObject);
+		}
+	}
+}
