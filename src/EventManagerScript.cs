@@ -121,7 +121,7 @@ public class EventManagerScript : Singleton<EventManagerScript>
     /// Does nothing when no one has ever listened to the name. Listeners run one after another, in
     /// the order they were added.
     /// </summary>
-    public void TriggerEvent(string eventName, object obj)
+    public void TriggerEvent(string eventName, object obj = null)
     {
         FloatEvent thisEvent = null;
         if (eventDictionary.TryGetValue(eventName, out thisEvent))

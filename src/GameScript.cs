@@ -1589,10 +1589,10 @@ public class GameScript : MonoBehaviour
             for (int taperIndex = 0; taperIndex < levelData.taperPerFloor; taperIndex++)
             {
                 TaperParamsVO taperParams = levelData.floors[floorIndex].taperParams[taperIndex];
-                // Only vanishing tiles that have left their Idle state are stored as gone, so they
+                // Only vanishing tiles that have left their first state are stored as gone, so they
                 // come back already vanished.
                 mCheckpoint.vanishedTapersIndex[floorIndex, taperIndex] = taperParams.vanishParams.isVanish
-                    && taperParams.vanishParams.vanishState != TaperVanishParamsVO.State.Idle;
+                    && taperParams.vanishParams.vanishState != TaperVanishParamsVO.VanishState.BeforVanish;
                 mCheckpoint.itemParams[floorIndex, taperIndex] = taperParams.taperScript.mTaperParams.itemParams;
                 // isCollectedForCheckpoint freezes the collected state at the moment the
                 // checkpoint is reached. Items taken afterwards are restored on retry.

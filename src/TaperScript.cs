@@ -906,8 +906,8 @@ public class TaperScript : MonoBehaviour
 	public void OnCharacterEnter ()
 	{
 		// Taper vanish logic
-		if (mTaperParams.vanishParams.isVanish && mTaperParams.vanishParams.vanishState == TaperVanishParamsVO.VanishState.WaitingForVanish) {
-			// This runs only from WaitingForVanish, so a segment already shaking or gone is not
+		if (mTaperParams.vanishParams.isVanish && mTaperParams.vanishParams.vanishState == TaperVanishParamsVO.VanishState.BeforVanish) {
+			// This runs only from BeforVanish, so a segment already shaking or gone is not
 			// restarted. The alpha drops over 0.25 s once falling, and the floor sinks one
 			// taperHeight over vanishTime while shaking.
 			Debug.Log ("Starting taper vanish (Index = " + mTaperParams.vanishParams.taperIndex + ")");
@@ -920,7 +920,7 @@ public class TaperScript : MonoBehaviour
 			mTaperParams.vanishParams.vanishState = TaperVanishParamsVO.VanishState.Shaking;
 		}
 		// Ghost creation logic 
-		if (mTaperParams.ghostParams.isActive && mTaperParams.ghostParams.state == TaperGhostParamsVO.State.WaitingForCreation) {
+		if (mTaperParams.ghostParams.isActive && mTaperParams.ghostParams.state == TaperGhostParamsVO.State.BeforeCreation) {
 			Debug.Log ("Starting ghost creation (Index = " + mTaperParams.ghostParams.taperIndex + ")");
 			// This sets the delay before the ghost appears. Update counts it down while the state
 			// stays WaitingForCreation.

@@ -1,0 +1,19 @@
+// Stand-in for Unity Ads (UnityEngine.Advertisements): every placement is ready and a shown video finishes.
+using System;
+
+namespace UnityEngine.Advertisements {
+	public enum ShowResult { Failed, Skipped, Finished }
+
+	public class ShowOptions {
+		public Action<ShowResult> resultCallback { get; set; }
+	}
+
+	public static class Advertisement {
+		public static bool IsReady(string placementId) { return true; }
+
+		public static void Show(string placementId, ShowOptions showOptions) {
+			Console.WriteLine("ad shown: " + placementId);
+			if (showOptions != null && showOptions.resultCallback != null) showOptions.resultCallback(ShowResult.Finished);
+		}
+	}
+}
