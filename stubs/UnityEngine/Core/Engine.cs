@@ -430,6 +430,9 @@ namespace UnityEngine {
 			keysNow = new HashSet<KeyCode>();
 			keysBefore = new HashSet<KeyCode>();
 			gyro = null;
+			UnityEngine.Social.Reset();
+			UnityEngine.Purchasing.UnityPurchasing.Reset();
+			GooglePlayGames.PlayGamesPlatform.Reset();
 		}
 
 		// ---- Instantiate ----
