@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Events (UnityAction, UnityEvent, UnityEvent<T0>): listener lists called in the order added.
+// Stand-in for UnityEngine.Events (UnityAction, UnityEvent, UnityEvent<T0>): listener lists called in the order added;
+// as in Unity, a listener whose target is a destroyed engine object is skipped.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events {
@@ -13,9 +14,11 @@ namespace UnityEngine.Events {
 		// Removes every registration of that delegate, as Unity does.
 		public void RemoveListener(UnityAction call) { mCalls.RemoveAll(c => c.Equals(call)); }
 
+		internal static bool Live(System.Delegate call) { return !(call.Target is Object target) || target != null; }
+
 		// Listeners added or removed while it runs count from the next Invoke.
 		public void Invoke() {
-			foreach (UnityAction call in mCalls.ToArray()) call();
+			foreach (UnityAction call in mCalls.ToArray()) if (Live(call)) call();
 		}
 	}
 
@@ -27,7 +30,7 @@ namespace UnityEngine.Events {
 		public void RemoveListener(UnityAction<T0> call) { mCalls.RemoveAll(c => c.Equals(call)); }
 
 		public void Invoke(T0 arg0) {
-			foreach (UnityAction<T0> call in mCalls.ToArray()) call(arg0);
+			foreach (UnityAction<T0> call in mCalls.ToArray()) if (UnityEvent.Live(call)) call(arg0);
 		}
 	}
 }
