@@ -116,7 +116,10 @@ public static class Scenes
 		Btn("GooglePlayLeaderboardButton", rest, welcome, "OnGoogleLeaderboardButtonPressed", 250f, -840f);
 		GameObject head = Img("DragonHeadImage", rest, "dragon-head", 400f, 400f, 0f, -450f).gameObject;
 		head.AddComponent<CharacterHeadMoveScript>();
-		Img("DragonEyesImage", head, "dragon-eyes", 200f, 80f).gameObject.AddComponent<CharacterBlinkScript>();
+		// The closed eyes: hidden but for the blinks.
+		Image eyes = Img("DragonEyesImage", head, "dragon-eyes", 200f, 80f);
+		eyes.enabled = false;
+		eyes.gameObject.AddComponent<CharacterBlinkScript>();
 		GameObject play = Btn("PlayButton", welcome, opening, "OnPlayPressed", 0f, 0f, "play-button");
 		Img("PlayRingImage", play, "play-ring", 300f, 300f).gameObject.AddComponent<RotatePlayButtonRing>();
 
