@@ -191,7 +191,16 @@ public static class Scenes
 		poofAnimator.DeclareClip("poof_animation", 0.5f, null, "OnPoofAnimationFinished");
 		poofAnimator.defaultState = "poof_animation";
 		poof.AddComponent<PoofAnimationScript>();
-		Go("rock_poof", dragon).AddComponent<Animator>();
+		// The rock poof is a one-shot sprite sheet that its clip starts when it is shown. The event
+		// sits at the clip's time 0, which Unity sends in the animation step after the sheet's Start.
+		GameObject rockPoof = Mesh("rock_poof", dragon);
+		Animator rockPoofAnimator = rockPoof.AddComponent<Animator>();
+		rockPoofAnimator.DeclareClip("rock_poof", 0f, null, "StartWork");
+		rockPoofAnimator.defaultState = "rock_poof";
+		SpriteSheet rockSheet = rockPoof.AddComponent<SpriteSheet>();
+		rockSheet._uvTieX = 4;
+		rockSheet._uvTieY = 2;
+		rockSheet._fps = 16;
 
 		// The paused canvas comes first so that GameObject.Find("LevelNameText") in
 		// GameSceneMainScript finds its own text, as in the editor's scene.
@@ -308,7 +317,13 @@ public static class Scenes
 		Host.RegisterPrefab("ResizeBig", () => Item("ResizeBig", Constants.TAG__RESIZE_BIG).AddComponent<ObjectSpinnerScript>().gameObject);
 		Host.RegisterPrefab("ResizeSmall", () => Item("ResizeSmall", Constants.TAG__RESIZE_SMALL).AddComponent<ObjectSpinnerScript>().gameObject);
 		Host.RegisterPrefab("TimerItem", () => Item("TimerItem", Constants.TAG__TIMER_ITEM).AddComponent<ObjectSpinnerScript>().gameObject);
-		Host.RegisterPrefab("GhostFireball", () => Item("GhostFireball", Constants.TAG__GHOST_FIREBALL));
+		Host.RegisterPrefab("GhostFireball", () => {
+			AnimatedTextureUV flame = Item("GhostFireball", Constants.TAG__GHOST_FIREBALL).AddComponent<AnimatedTextureUV>();
+			flame._uvTieX = 4;
+			flame._uvTieY = 4;
+			flame._fps = 16;
+			return flame.gameObject;
+		});
 		Host.RegisterPrefab("CheckPoint", () => {
 			GameObject g = Item("CheckPoint", Constants.TAG__CHECK_POINT);
 			g.AddComponent<CheckpointScript>();
