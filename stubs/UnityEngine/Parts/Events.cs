@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.Events (UnityAction, UnityEvent, UnityEvent<T0>): listener lists called in the order added.
+// As in Unity, a listener whose target is a destroyed engine object is skipped.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events {
@@ -15,7 +16,7 @@ namespace UnityEngine.Events {
 
 		// Listeners added or removed while it runs count from the next Invoke.
 		public void Invoke() {
-			foreach (UnityAction call in mCalls.ToArray()) call();
+			foreach (UnityAction call in mCalls.ToArray()) if (!(call.Target is Object o) || o != null) call();
 		}
 	}
 
@@ -27,7 +28,7 @@ namespace UnityEngine.Events {
 		public void RemoveListener(UnityAction<T0> call) { mCalls.RemoveAll(c => c.Equals(call)); }
 
 		public void Invoke(T0 arg0) {
-			foreach (UnityAction<T0> call in mCalls.ToArray()) call(arg0);
+			foreach (UnityAction<T0> call in mCalls.ToArray()) if (!(call.Target is Object o) || o != null) call(arg0);
 		}
 	}
 }
