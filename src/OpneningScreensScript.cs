@@ -264,7 +264,7 @@ public class OpneningScreensScript : MonoBehaviour
     IEnumerator CheckRateUsConditions()
     {
         yield return new WaitForSeconds(2.0f);
-        if (RateUsUtilsScript.needToShowRateBox() && (mCurrentOpeningScreenState == OpeningScreenState.WelcomeScreen))
+        if ((mCurrentOpeningScreenState == OpeningScreenState.WelcomeScreen) && RateUsUtilsScript.needToShowRateBox())
         {
             SetScreenState(OpeningScreenState.RateUsBox);
         }
