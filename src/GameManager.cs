@@ -494,6 +494,7 @@ public class GameManager : Singleton<GameManager>
         // game scene.
         mGameCanvasScript = null;
         AudioManager.Instance.stopRingOfFireSound();
+        AudioManager.Instance.stopEarthquakeSound();
         // Resets the time scale in case pausing had stopped time, so the next scene does not start
         // frozen.
         Time.timeScale = 1;
