@@ -65,7 +65,7 @@ public class MyIAPManager : Singleton<MyIAPManager>, IStoreListener
 	public PurchaseProcessingResult ProcessPurchase (PurchaseEventArgs e) {
 		Debug.Log("Purchace complete!");
 		
-		Singleton<EventManagerScript>.Instance.TriggerEvent("event_inAppPurchaseCompleted", true);
+		CheckProducts();
 		
 		return PurchaseProcessingResult.Complete;
 	}
