@@ -293,10 +293,12 @@ public class LevelsSelectionScript : MonoBehaviour {
 	{
 		// The payload must be a bool; any other type throws on the cast.
 		bool wasEnergyInAppCompleted = (bool)obj;
+		// The listener stops after the first completion, whether or not it was the energy
+		// purchase.
+		EventManagerScript.Instance.StopListening("event_inAppPurchaseCompleted", OnInAppPurchaseFinished);
 
 		if (wasEnergyInAppCompleted)
 		{
-			EventManagerScript.Instance.StopListening("event_inAppPurchaseCompleted", OnInAppPurchaseFinished);
 			mHeartGameObject.SetActive(false);
 		}
 	}

@@ -65,7 +65,7 @@ public class MyIAPManager : Singleton<MyIAPManager>, IStoreListener
 	public PurchaseProcessingResult ProcessPurchase (PurchaseEventArgs e) {
 		Debug.Log("Purchace complete!");
 		
-		CheckProducts();
+		Singleton<EventManagerScript>.Instance.TriggerEvent("event_inAppPurchaseCompleted", true);
 		
 		return PurchaseProcessingResult.Complete;
 	}

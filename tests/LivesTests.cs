@@ -108,12 +108,15 @@ public class LivesTests
 			Assert.False(Data.general.fullVersionUnlocked);
 			Assert.Contains("EnergyCount: 9", LastScreen(output));
 
+			// Owned in the store: the restore in the settings finds it.
 			UnityPurchasing.TestMarkOwned("unlock_full_version");
+			game.Run("send OpeningScreensScene OnSettingsToggle\nwait 1\nclick RestorePurchaseButton\nwait 1");
 			Assert.True(Data.general.fullVersionUnlocked);
 			Assert.Equal(Data.energySystem.maxCount, Data.energySystem.currentCount);
-			Assert.DoesNotContain("EnergyCount", game.Run("screen"));
-			Assert.Contains("Game ended, isWinner: False", game.Run(LoseLevel1));
+			output = game.Run("key Escape\nwait 1\n" + LoseLevel1 + BackToLevels + "screen");
+			Assert.Contains("Game ended, isWinner: False", output);
 			Assert.Equal(Data.energySystem.maxCount, Data.energySystem.currentCount);
+			Assert.DoesNotContain("EnergyCount", LastScreen(output));
 		}
 	}
 
