@@ -1,4 +1,5 @@
 // Stand-in for UnityEngine.Events (UnityAction, UnityEvent, UnityEvent<T0>): listener lists called in the order added.
+using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events {
@@ -15,7 +16,14 @@ namespace UnityEngine.Events {
 
 		// Listeners added or removed while it runs count from the next Invoke.
 		public void Invoke() {
-			foreach (UnityAction call in mCalls.ToArray()) call();
+			foreach (UnityAction call in mCalls.ToArray())
+				if (Live(call)) call();
+		}
+
+		// As Unity's InvokableCall: a listener whose target is a destroyed Object is skipped.
+		internal static bool Live(Delegate call) {
+			Object target = call.Target as Object;
+			return ReferenceEquals(target, null) || target != null;
 		}
 	}
 
@@ -27,7 +35,8 @@ namespace UnityEngine.Events {
 		public void RemoveListener(UnityAction<T0> call) { mCalls.RemoveAll(c => c.Equals(call)); }
 
 		public void Invoke(T0 arg0) {
-			foreach (UnityAction<T0> call in mCalls.ToArray()) call(arg0);
+			foreach (UnityAction<T0> call in mCalls.ToArray())
+				if (UnityEvent.Live(call)) call(arg0);
 		}
 	}
 }
