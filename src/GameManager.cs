@@ -114,6 +114,7 @@ public class GameManager : Singleton<GameManager>
     }
 
     private GameObject mFireworks;
+    private bool gameCompleted;
 
     #region Initialize Game Manager
 
@@ -316,7 +317,7 @@ public class GameManager : Singleton<GameManager>
 
         if (isWinner)
         {
-            bool gameCompleted = false;
+            gameCompleted = false;
 
             // Records whether the latest win used a checkpoint, overwriting the earlier value.
             playerData.worldsInfo[currentWorld].levels[currentLevelInWorld].usedCheckpoint = (checkPoint==null) ? false : true;
@@ -613,7 +614,7 @@ public class GameManager : Singleton<GameManager>
     public void OnNextWorld()
     {
         // After the last world there is no next world, so the player goes back to level selection.
-        if (GameManager.Instance.currentWorld + 1 == Constants.NUM_OF_WORLDS)
+        if (gameCompleted)
         {
             // this is the last world
             OnLevelsButtonPressed();
