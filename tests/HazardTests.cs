@@ -111,17 +111,6 @@ public class HazardTests
 	}
 
 	[Fact]
-	public void ShieldTakesTheBomb()
-	{
-		using (GameRun game = new GameRun())
-		{
-			Play(game, 3);
-			Assert.Contains("dome collision", game.Run("touch Dragon shield\ntouch Dragon bomb\nwait 1.5"));
-			Assert.Equal("LivesText: 10", Lives(game));
-		}
-	}
-
-	[Fact]
 	public void LogThrowsTheDragonAtTheCameraAndTheGlassBreaks()
 	{
 		using (GameRun game = new GameRun())

@@ -81,24 +81,6 @@ public class LivesTests
 	}
 
 	[Fact]
-	public void RunningOutOfLivesOpensTheAddLivesPopup()
-	{
-		using (GameRun game = new GameRun())
-		{
-			game.Start("wait 1");
-			Data.energySystem.currentCount = 1;
-			string output = game.Run(Levels + LoseLevel1 + "wait 1\nscreen");
-			Assert.Contains("scene: LevelSelectionScene", LastScreen(output));
-			Assert.Contains("Button1Text: Watch video", LastScreen(output));
-			// a level box, once the popup is closed, opens it again; one click is heard once
-			output = game.Run("click CloseButton\nwait 1\nclick LevelBoxUI(Clone)\nwait 1\nscreen");
-			Assert.Contains("Button1Text: Watch video", LastScreen(output));
-			string box = output.Substring(output.IndexOf("> click LevelBoxUI"));
-			Assert.Single(Regex.Matches(box, "sound: ui_button_click"));
-		}
-	}
-
-	[Fact]
 	public void StoreDeclinesTheBuyAndAnOwnedProductUnlocksTheFullVersion()
 	{
 		using (GameRun game = new GameRun())

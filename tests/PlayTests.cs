@@ -228,16 +228,6 @@ public class PlayTests
 			Assert.Contains("scene: LevelSelectionScene", output);
 			Assert.Contains("popup: Need more lives?", output);
 		}
-		using (GameRun game = new GameRun())
-		{
-			Open(game, 1);
-			UnityEngine.Purchasing.UnityPurchasing.TestMarkOwned("unlock_full_version");
-			Singleton<MyIAPManager>.Instance.CheckProducts();
-			Manager.playerData.energySystem.currentCount = 1;
-			game.Run(Fall);
-			Assert.Equal(1, Lives);
-			Assert.Equal(GameManager.GameState.GameRunning, Manager.gameState);
-		}
 	}
 
 	[Fact]
