@@ -255,12 +255,13 @@ public class GameManager : Singleton<GameManager>
             mPausedGameCanvas.enabled = false;
             mWorldFinishedCanvas.enabled = false;
 
-            mGameCanvasScript.UpdateCanvasData();
             mGameCanvasScript.HideTimeOverText();
 
             // PrepareGame is expected to end by calling GameIsPrepared, which shows the canvas and
             // starts play.
             mGameScript.PrepareGame(checkPoint);
+            // After PrepareGame, which reads the new level's time limit.
+            mGameCanvasScript.UpdateCanvasData();
         }
         else
         {

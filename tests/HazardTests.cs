@@ -258,6 +258,12 @@ public class HazardTests
 			game.Run("wait 1.2");
 			Assert.Equal("LivesText: 9", Lives(game));
 		}
+		// The level after a timed one shows no timer.
+		using (GameRun game = new GameRun())
+		{
+			Play(game, 12, "touch Dragon flag\nwait 4");
+			Assert.DoesNotContain("GameTimerText", game.Run("screen"));
+		}
 	}
 
 	[Fact]
