@@ -36,6 +36,25 @@ public sealed class GameRun : IDisposable
 		});
 	}
 
+	/// <summary>
+	/// A fresh start that enters level N (0-based across the worlds) as a player does: the levels
+	/// before it won with three stars and it started, so level selection opens on its world, where
+	/// its box is clicked.
+	/// </summary>
+	public string StartLevel(int level, string commands = "")
+	{
+		string output = Start("wait 1");
+		for (int i = 0; i <= level; i++)
+		{
+			PlayerDataVO.LevelInfo info = Singleton<GameManager>.Instance.playerData.worldsInfo[i / Constants.NUM_OF_LEVELS_IN_WORLD].levels[i % Constants.NUM_OF_LEVELS_IN_WORLD];
+			info.started = true;
+			if (i < level) info.numOfStars = 3;
+		}
+		int inWorld = level % Constants.NUM_OF_LEVELS_IN_WORLD;
+		string box = inWorld == Constants.NUM_OF_LEVELS_IN_WORLD - 1 ? "LevelBossBoxUI(Clone)" : "LevelBoxUI(Clone) " + (inWorld + 1);
+		return output + Run("send OpeningScreensScene OnPlayPressed\nwait 1\nclick " + box + "\nwait 2\n" + commands);
+	}
+
 	public string Run(string commands)
 	{
 		return Capture(() => RunLines(commands));

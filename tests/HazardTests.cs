@@ -6,16 +6,6 @@ using Xunit;
 
 public class HazardTests
 {
-	// Enters a level (0-based across the worlds) as a player does: the levels up to it are started,
-	// so level selection opens on its world, and its box is clicked.
-	static string Play(GameRun game, int level, string commands = "")
-	{
-		game.Start("wait 3");
-		for (int i = 0; i <= level; i++)
-			Singleton<GameManager>.Instance.playerData.worldsInfo[i / Constants.NUM_OF_LEVELS_IN_WORLD].levels[i % Constants.NUM_OF_LEVELS_IN_WORLD].started = true;
-		return game.Run("send OpeningScreensScene OnPlayPressed\nwait 2\nclick LevelBoxUI(Clone) " + (level % Constants.NUM_OF_LEVELS_IN_WORLD + 1) + "\nwait 2.5\n" + commands);
-	}
-
 	static GameObject Find(string name)
 	{
 		return Host.AllObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
@@ -58,7 +48,7 @@ public class HazardTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Play(game, 20);
+			game.StartLevel(20);
 			GameObject first = RollingBall(game);
 			// Out of the entry tile (floor 1, tile 8), rolling down the spiral towards the exit.
 			float start = Angle(first);
@@ -89,7 +79,7 @@ public class HazardTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Play(game, 5);
+			game.StartLevel(5);
 			Transform bomb = Find("Bomb(Clone)").transform;
 			float y = bomb.localPosition.y;
 			Vector3 rotation = bomb.eulerAngles;
@@ -115,7 +105,7 @@ public class HazardTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Play(game, 21);
+			game.StartLevel(21);
 			for (int i = 0; i < 100 && !Host.AllObjects.Any(g => g.name == "LogBody" && g.GetComponent<Collider>().enabled); i++)
 				game.Run("wait 0.05");
 			Assert.Contains("Character hit log", game.Run("touch Dragon LogBody"));
@@ -132,7 +122,7 @@ public class HazardTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Play(game, 26, "hold RightArrow 1.6");
+			game.StartLevel(26, "hold RightArrow 1.6");
 			Assert.Contains("Starting ghost creation (Index = 3)", game.Run("touch Dragon taperFloor\nwait 0.9"));
 			Assert.Null(Find("Ghost(Clone)"));
 			game.Run("wait 0.7");
@@ -157,7 +147,7 @@ public class HazardTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			string on = Play(game, 28, "wait 3");
+			string on = game.StartLevel(28, "wait 3.5");
 			Assert.True(Count(on, "Adding fire to fire spitter") > 0);
 			// The fireball flies, its texture animated.
 			FieldInfo frame = typeof(AnimatedTextureUV).GetField("_lastIndex", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -187,7 +177,7 @@ public class HazardTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Play(game, 27, "wait 1");
+			game.StartLevel(27, "wait 1");
 			Transform tile = TileFloor(5);
 			Assert.Equal(0f, tile.localPosition.y);
 			Assert.Contains("TaperMove trigger activated", game.Run("hold RightArrow 0.8\ntouch Dragon triggerElement\nwait 0.5"));
@@ -201,7 +191,7 @@ public class HazardTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Play(game, 10, "hold RightArrow 1.6");
+			game.StartLevel(10, "hold RightArrow 1.6");
 			Transform tile = TileFloor(3);
 			Assert.Contains("Starting taper vanish (Index = 3)", game.Run("touch Dragon taperFloor\nwait 0.5"));
 			Assert.InRange(tile.localPosition.y, -0.25f, -0.15f);
@@ -216,7 +206,7 @@ public class HazardTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Play(game, 4, "hold RightArrow 2.8\ntouch Dragon wall");
+			game.StartLevel(4, "hold RightArrow 2.8\ntouch Dragon wall");
 			Transform dragon = Find("Dragon").transform;
 			Vector3 blocked = dragon.position;
 			game.Run("hold RightArrow 1");
@@ -231,7 +221,7 @@ public class HazardTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			string output = Play(game, 39, "wait 1");
+			string output = game.StartLevel(39, "wait 1");
 			// Collapse from floor 1, dust from floor 2.
 			Assert.Contains("sound: earthquake_sound", output);
 			Assert.True(Find("towerGameObject").transform.localPosition.y < -0.05f);
@@ -246,7 +236,7 @@ public class HazardTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			string output = Play(game, 11);
+			string output = game.StartLevel(11);
 			Assert.Matches("GameTimerText: 0:0[89]", game.Run("screen"));
 			for (int i = 0; i < 30 && !output.Contains("Time ended"); i++)
 				output += game.Run("wait 0.5");
@@ -261,7 +251,7 @@ public class HazardTests
 		// The level after a timed one shows no timer.
 		using (GameRun game = new GameRun())
 		{
-			Play(game, 12, "touch Dragon flag\nwait 4");
+			game.StartLevel(12, "touch Dragon flag\nwait 4");
 			Assert.DoesNotContain("GameTimerText", game.Run("screen"));
 		}
 	}
@@ -271,7 +261,7 @@ public class HazardTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Play(game, 9);
+			game.StartLevel(9);
 			Transform coin = Find("Coin(Clone)").transform;
 			float yaw = coin.eulerAngles.y;
 			game.Run("wait 0.25");

@@ -169,10 +169,7 @@ public class LivesTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			game.Start();
-			Data.worldsInfo[0].levels[14].started = true;
-			Singleton<GameManager>.Instance.SaveData();
-			string output = game.Start(Levels + "click LevelBossBoxUI(Clone)\nwait 3\ntouch Dragon flag\nwait 5\nclick ContinueButton\nwait 3");
+			string output = game.StartLevel(14, "wait 1\ntouch Dragon flag\nwait 5\nclick ContinueButton\nwait 3");
 			int world1 = output.IndexOf("sound: music_world1"), complete = output.IndexOf("sound: world_complete_music");
 			Assert.True(world1 >= 0 && complete > world1 && output.IndexOf("sound: music_world2") > complete);
 		}
@@ -183,10 +180,7 @@ public class LivesTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			game.Start();
-			Data.worldsInfo[0].levels[3].started = true;   // level 4: a shield
-			Singleton<GameManager>.Instance.SaveData();
-			game.Start(Levels + "click LevelBoxUI(Clone) 4\nwait 3\ntouch Dragon shield\nwait 0.5");
+			game.StartLevel(3, "wait 1\ntouch Dragon shield\nwait 0.5");   // level 4: a shield
 			Assert.True(Playing("FireLoop2") && Playing("dome_sound"));
 			game.Run("send GameScene OnGamePause");
 			Assert.False(Playing("FireLoop2") || Playing("dome_sound"));

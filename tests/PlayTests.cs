@@ -11,25 +11,12 @@ public class PlayTests
 	static int Lives { get { return (int)Manager.playerData.energySystem.currentCount; } }
 	const string Fall = "move Dragon 0 -1 0\nwait 1\n";
 
-	// Opens level N (0-based) from level selection, the levels before it won with three stars.
-	static string Open(GameRun game, int level, string commands = "")
-	{
-		string output = game.Start("wait 1");
-		for (int i = 0; i <= level; i++)
-		{
-			Manager.playerData.worldsInfo[i / 15].levels[i % 15].started = true;
-			if (i < level) Manager.playerData.worldsInfo[i / 15].levels[i % 15].numOfStars = 3;
-		}
-		string box = level % 15 == 14 ? "LevelBossBoxUI(Clone)" : "LevelBoxUI(Clone) " + (level % 15 + 1);
-		return output + game.Run("send OpeningScreensScene OnPlayPressed\nwait 1\nclick " + box + "\nwait 2\n" + commands);
-	}
-
 	[Fact]
 	public void GameSceneBuildsTheSelectedLevelAndRunsIt()
 	{
 		using (GameRun game = new GameRun())
 		{
-			string output = Open(game, 2, "screen");
+			string output = game.StartLevel(2, "screen");
 			Assert.Contains("LevelNameText: Level 3", output);
 			Assert.Equal(GameManager.GameState.GameRunning, Manager.gameState);
 			Assert.Equal(2, Manager.currentLevelData.floors.Count);
@@ -53,7 +40,7 @@ public class PlayTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Open(game, 1);
+			game.StartLevel(1);
 			// About a radian a second around the tower: right by the keys or the touch zones, then left.
 			Assert.InRange(Ran(game, "hold RightArrow 0.5"), 0.45f, 0.55f);
 			Assert.InRange(Ran(game, "hold LeftArrow 0.25"), -0.3f, -0.2f);
@@ -77,7 +64,7 @@ public class PlayTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Open(game, 3);
+			game.StartLevel(3);
 			Assert.Equal("star-off", Sprite("Star1Image"));
 			Assert.Contains("sound: stars_sound", game.Run("touch Dragon coin"));
 			Assert.Equal(1, Manager.currentLevelNumOfStars);
@@ -100,7 +87,7 @@ public class PlayTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Open(game, 1);
+			game.StartLevel(1);
 			Vector3 start = Dragon.transform.position;
 			string output = game.Run(Fall + "screen");
 			Assert.Contains("LivesText: 9", output);
@@ -127,7 +114,7 @@ public class PlayTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Open(game, 12);
+			game.StartLevel(12);
 			Text timer = GameObject.Find("GameTimerText").GetComponent<Text>();
 			string shown = timer.text;
 			Assert.Contains("canvas: PausedGameCanvas", game.Run("key Escape\nwait 1.5\nscreen"));
@@ -162,7 +149,7 @@ public class PlayTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Open(game, 14);
+			game.StartLevel(14);
 			string output = game.Run("touch Dragon flag\nwait 2.5\nscreen");
 			Assert.Contains("sound: world_complete_music", output);
 			Assert.Contains("canvas: WorldFinishedCanvas\n  Header: World completed!\n  ContinueButtonText: Next world\n", output);
@@ -180,9 +167,9 @@ public class PlayTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Open(game, 29, "touch Dragon flag\nwait 2.5\nsend GameScene OnUIContinueToNextWorld\nwait 1.5");
+			game.StartLevel(29, "touch Dragon flag\nwait 2.5\nsend GameScene OnUIContinueToNextWorld\nwait 1.5");
 			Assert.Equal(30, Manager.absoluteLevelIndex);
-			string output = Open(game, 44, "touch Dragon flag\nwait 2.5\nscreen");
+			string output = game.StartLevel(44, "touch Dragon flag\nwait 2.5\nscreen");
 			Assert.Contains("ContinueButtonText: Oh yeah!\n  ComingSoonText: More worlds are coming soon", output);
 			output = game.Run("send GameScene OnUIContinueToNextWorld\nwait 1.5\nscreen");
 			Assert.Contains("scene: LevelSelectionScene", output);
@@ -195,19 +182,19 @@ public class PlayTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Open(game, 7, "touch Dragon resizeSmall\nwait 0.6");
+			game.StartLevel(7, "touch Dragon resizeSmall\nwait 0.6");
 			Assert.Equal(1.3f, Dragon.transform.localScale.x, 3);
 			game.Run("touch Dragon resizeBig\nwait 0.6");
 			Assert.Equal(2f, Dragon.transform.localScale.x, 3);
-			string output = Open(game, 12, "screen\ntouch Dragon timerItem\nscreen");
+			string output = game.StartLevel(12, "screen\ntouch Dragon timerItem\nscreen");
 			Assert.Contains("GameTimerText: 0:19\n", output);
 			Assert.Contains("GameTimerText: 0:29\n  TimeItemIndicator: +10", output);
 			// Fast forward: three times the speed for a second, slowing down for another, then still.
-			Open(game, 9);
+			game.StartLevel(9);
 			Assert.InRange(Ran(game, "touch Dragon fastForward\nwait 0.5"), 1.45f, 1.6f);
 			Assert.InRange(Ran(game, "wait 2"), 2.8f, 3.1f);
 			Assert.Equal(0f, Ran(game, "wait 0.5"));
-			Assert.Contains("sound: boing_sound", Open(game, 8, "touch Dragon jumper"));
+			Assert.Contains("sound: boing_sound", game.StartLevel(8, "touch Dragon jumper"));
 			Assert.True(DragonAnimator.GetBool("isJumping"));
 			Assert.Equal(3.75f * 1.5f, Dragon.GetComponent<Rigidbody>().velocity.y, 3);
 		}
@@ -218,7 +205,7 @@ public class PlayTests
 	{
 		using (GameRun game = new GameRun())
 		{
-			Open(game, 6, "touch Dragon coin\ntouch Dragon checkpoint\nwait 1\ntouch Dragon coin\n" + Fall);
+			game.StartLevel(6, "touch Dragon coin\ntouch Dragon checkpoint\nwait 1\ntouch Dragon coin\n" + Fall);
 			Assert.Equal(9, Lives);
 			Assert.Equal(1, Manager.currentLevelNumOfStars);
 			Assert.Equal(Tile(0, 5).transform.position.x, Dragon.transform.position.x, 3);
@@ -236,14 +223,14 @@ public class PlayTests
 		using (GameRun game = new GameRun())
 		{
 			// Under the dragon's path the tile slides right and back; stepped on near its own place.
-			Open(game, 19, "hold RightArrow 3.9");
+			game.StartLevel(19, "hold RightArrow 3.9");
 			while (Tile(0, 6).angle < -4.8f) game.Run("wait 0.05");
 			game.Run("touch Dragon taperFloor");
 			float a = Angle(Dragon), t = Tile(0, 6).angle;
 			game.Run("wait 0.5");
 			Assert.InRange(Math.Abs(Tile(0, 6).angle - t), 0.1f, 1f);
 			Assert.Equal(Tile(0, 6).angle - t, Angle(Dragon) - a, 3);
-			Open(game, 15);
+			game.StartLevel(15);
 			Assert.True(FacingRight() < -0.99f);
 		}
 	}
