@@ -8,6 +8,7 @@ public class EnergySystemUtilsScript : Singleton<EnergySystemUtilsScript>
     /// after its current pass.
     /// </summary>
     private bool energyLoopIsWorking = false;
+    private Coroutine energyLoop;
 
     protected EnergySystemUtilsScript() { }
 
@@ -23,9 +24,9 @@ public class EnergySystemUtilsScript : Singleton<EnergySystemUtilsScript>
         {
             // energyCheck grants lives and saves as a side effect, so it runs only when the system
             // is enabled.
-            if(Singleton<GameManager>.Instance.playerData.energySystem.enabled && energyCheck())
+            if(Singleton<GameManager>.Instance.playerData.energySystem.enabled && energyCheck() && !energyLoopIsWorking)
             {
-                StartCoroutine(energySystemMainLoop());
+                energyLoop = StartCoroutine(energySystemMainLoop());
             }
 
 			//do a force update of the timer now, and we don't want to wait 
@@ -37,7 +38,7 @@ public class EnergySystemUtilsScript : Singleton<EnergySystemUtilsScript>
     {
         if(Singleton<GameManager>.Instance.playerData.energySystem.enabled && energyCheck())
         {
-            StartCoroutine(energySystemMainLoop());
+            energyLoop = StartCoroutine(energySystemMainLoop());
         }
 
         //do a force update of the timer now, and we don't want to wait 
@@ -69,7 +70,7 @@ public class EnergySystemUtilsScript : Singleton<EnergySystemUtilsScript>
             {
                 //set that starting time for granting energy 
                 Singleton<GameManager>.Instance.playerData.energySystem.lastGrantTime = System.DateTime.Now.ToBinary();
-                StartCoroutine(energySystemMainLoop());
+                energyLoop = StartCoroutine(energySystemMainLoop());
             }
 
             Singleton<GameManager>.Instance.SaveData();
@@ -90,6 +91,10 @@ public class EnergySystemUtilsScript : Singleton<EnergySystemUtilsScript>
             if (Singleton<GameManager>.Instance.playerData.energySystem.currentCount >= Singleton<GameManager>.Instance.playerData.energySystem.maxCount)
             {
                 energyLoopIsWorking = false;
+                if (energyLoop != null)
+                {
+                    StopCoroutine(energyLoop);
+                }
             }
 
             Singleton<GameManager>.Instance.SaveData();

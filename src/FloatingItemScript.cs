@@ -35,9 +35,9 @@ public class FloatingItemScript : MonoBehaviour {
 		switch (mMovingState) {
 
 		case MovingStateEnum.GoingDown:
-			// Translate moves along the spinning item's own up axis at 0.02 units per second, so a
+			// Translate moves straight up or down in world space at 0.02 units per second, so a
 			// 0.05 swing takes up to 2.5 s.
-			gameObject.transform.Translate (new Vector3 (0, -Time.deltaTime/50.0f, 0));
+			gameObject.transform.Translate (new Vector3 (0, -Time.deltaTime/50.0f, 0), Space.World);
 			if (gameObject.transform.localPosition.y < mEndPosition) {
 				mMovingState = MovingStateEnum.GoingUp;
 				mEndPosition = mOriginalPosition + Random.Range(0,MAX_RANGE_POSITION);
@@ -45,7 +45,7 @@ public class FloatingItemScript : MonoBehaviour {
 			break;
 
 		case MovingStateEnum.GoingUp:
-			gameObject.transform.Translate (new Vector3 (0, Time.deltaTime/50.0f, 0));
+			gameObject.transform.Translate (new Vector3 (0, Time.deltaTime/50.0f, 0), Space.World);
 			if (gameObject.transform.localPosition.y > mEndPosition) {
 				mMovingState = MovingStateEnum.GoingDown;
 				mEndPosition = mOriginalPosition - Random.Range(0,MAX_RANGE_POSITION);

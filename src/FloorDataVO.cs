@@ -60,17 +60,24 @@ public class FloorDataVO
         returnStr += ",";
         returnStr += addArrayToObjectsHelperFunction("movingTapers", ref taperMoveParams);
         returnStr += ",";
-        // From here on no comma is written between fields, so the text is only well formed when
-        // every following list is empty.
         returnStr += addArrayToObjectsHelperFunction("elements", ref taperElementParams);
+        returnStr += ",";
         returnStr += addArrayToObjectsHelperFunction("ballEntry", ref taperBallEntryParams);
+        returnStr += ",";
         returnStr += addArrayToObjectsHelperFunction("jumper", ref taperJumperParams);
+        returnStr += ",";
         returnStr += addArrayToObjectsHelperFunction("fastFoward", ref taperFastForwardParams);
+        returnStr += ",";
         returnStr += addArrayToObjectsHelperFunction("items", ref taperItemsParams);
+        returnStr += ",";
         returnStr += addArrayToObjectsHelperFunction("vanishTapers", ref taperVanishParams);
+        returnStr += ",";
         returnStr += addArrayToObjectsHelperFunction("fireSpitter", ref taperFireSpitterParams);
+        returnStr += ",";
         returnStr += addArrayToObjectsHelperFunction("ghost", ref taperGhostParams);
+        returnStr += ",";
         returnStr += addArrayToObjectsHelperFunction("log", ref taperLogParams);
+        returnStr += ",";
         returnStr += addArrayToObjectsHelperFunction("trigger", ref taperTriggerParams);
 
         returnStr += "}";
@@ -111,9 +118,9 @@ public class FloorDataVO
         for (int i = 0; i < arrayValues.Length; i++)
         {
             if (i > 0) resultString += ",";
-            // Floats use the current culture, so a comma decimal separator would mix with the list
-            // commas.
-            resultString += (arrayValues[i]);
+            // Floats use the invariant culture, so a comma decimal separator never mixes with the
+            // list commas.
+            resultString += arrayValues[i].ToString(System.Globalization.CultureInfo.InvariantCulture);
         }
 
         resultString += "]";
@@ -134,13 +141,13 @@ public class FloorDataVO
         {
             if (arrayValues[i] != null)
             {
-                if (isPrevVal)
+                string str = arrayValues[i].ToString();
+                if (isPrevVal && str.Length > 0)
                 {
                     resultString += ",";
                     isPrevVal = false;
                 }
 
-                string str = arrayValues[i].ToString();
                 if (str.Length > 0)
                 {
                     resultString += str;

@@ -195,7 +195,7 @@ public class GameCanvasScript : MonoBehaviour
 		//star 2 change
 		if (mStar2Image.sprite == mStarOffSprite)
 		{
-			if (mBarWidth - mStarHalfWidth >= mStar2Image.rectTransform.anchoredPosition.x)
+			if (mBarWidth - mStarHalfWidth - 40 >= mStar2Image.rectTransform.anchoredPosition.x)
 			{
 				mStar2Image.sprite = mStarOnSprite;
 				if (GameManager.Instance.gameState == GameManager.GameState.GameRunning)

@@ -184,9 +184,9 @@ public class GameManager : Singleton<GameManager>
 
         setGameState(GameState.GamePreparing);
 
-        // With the energy system disabled or no lives left, the player is sent back to level
+        // With the energy system enabled and no lives left, the player is sent back to level
         // selection instead of playing.
-        if (playerData.energySystem.enabled && playerData.energySystem.currentCount > 0)
+        if (!playerData.energySystem.enabled || playerData.energySystem.currentCount > 0)
         {
             // check if the player can play in the current level according to minStars
             bool isCurrentLevelIsLastInWorld = (currentLevelInWorld == (Constants.NUM_OF_LEVELS_IN_WORLD - 1));

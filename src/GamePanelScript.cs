@@ -158,6 +158,7 @@ public class GamePanelScript : MonoBehaviour, IDragHandler, IPointerDownHandler,
                     else if (mLeftImage.sprite == mLeftButtonUpSprite)
                     {
                         mLeftImage.sprite = mLeftButtonDownSprite;
+                        mLeftRightPointerId = data.pointerId;
                         EventManagerScript.Instance.TriggerEvent("event_characterGoLeft", null);
                     }
                 }
@@ -169,9 +170,10 @@ public class GamePanelScript : MonoBehaviour, IDragHandler, IPointerDownHandler,
                         mRightImage.sprite = mRightButtonDownSprite;
                         EventManagerScript.Instance.TriggerEvent("event_characterGoRight", null);
                     }
-                    else if (mLeftImage.sprite == mLeftButtonUpSprite)
+                    else if (mRightImage.sprite == mRightButtonUpSprite)
                     {
                         mRightImage.sprite = mRightButtonDownSprite;
+                        mLeftRightPointerId = data.pointerId;
                         EventManagerScript.Instance.TriggerEvent("event_characterGoRight", null);
                     }
                 }

@@ -563,6 +563,7 @@ public class GameScript : MonoBehaviour
             moveParams.movementLength = node["ml"].AsFloat;
             moveParams.waitInTime = node["wi"].AsFloat;
             moveParams.waitOutTime = node["wo"].AsFloat;
+            moveParams.mMoveDirection = (TaperUtils.MoveDirection)node["md"].AsInt;
             moveParams.triggerIndex = triggerIndex;
             moveParams.triggerInitialState = (TaperMoveParamsVO.State)node["ts"].AsInt;
             if (triggerIndex != 0 && !mTriggerList.Contains(tapers[taperIndex]))
@@ -1246,6 +1247,7 @@ public class GameScript : MonoBehaviour
                     if (ball.outCounter >= levelData.taperDepth / 2f)
                     {
                         onDestroyBadBall(ball.badBall);
+                        i--;
                     }
                 }
             }
@@ -1710,9 +1712,10 @@ public class GameScript : MonoBehaviour
             Mathf.Sin(taperScript.angle) * levelData.tapersRadius,
             fireball.transform.position.y,
             Mathf.Cos(taperScript.angle) * levelData.tapersRadius);
+        // Each shot gets its own copy of the spitter's record, with a fresh lifetime.
+        fireSpitterParams = ObjectCopier.Clone(fireSpitterParams);
         fireSpitterParams.fireballGameObject = fireball;
         fireSpitterParams.currentAngle = taperScript.angle;
-        // A spitter's record is added again for each shot, each time with a fresh lifetime.
         fireSpitterParams.durationTimeCounter = fireSpitterParams.duration;
         mFireballs.Add(fireSpitterParams);
         Singleton<AudioManager>.Instance.playFireShoot();

@@ -100,7 +100,9 @@ public class GeneralUtilsScript : MonoBehaviour {
 
 	public static void setFloatValue(XmlElement xmlElement, out float outValue, float defValue) {
 		if (xmlElement != null) {
-			float.TryParse (xmlElement.InnerText, out outValue);
+			if (!float.TryParse (xmlElement.InnerText, out outValue)) {
+				outValue = defValue;
+			}
 		} else {
 			outValue = defValue;
 		}
@@ -108,7 +110,9 @@ public class GeneralUtilsScript : MonoBehaviour {
 
 	public static void setUintlValue(XmlElement xmlElement, out uint outValue, uint defValue) {
 		if (xmlElement != null) {
-			uint.TryParse (xmlElement.InnerText, out outValue);
+			if (!uint.TryParse (xmlElement.InnerText, out outValue)) {
+				outValue = defValue;
+			}
 		} else {
 			outValue = defValue;
 		}
@@ -116,7 +120,9 @@ public class GeneralUtilsScript : MonoBehaviour {
 
 	public static void setLonglValue(XmlElement xmlElement, out long outValue, long defValue) {
 		if (xmlElement != null) {
-			long.TryParse (xmlElement.InnerText, out outValue);
+			if (!long.TryParse (xmlElement.InnerText, out outValue)) {
+				outValue = defValue;
+			}
 		} else {
 			outValue = defValue;
 		}

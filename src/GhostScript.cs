@@ -33,7 +33,7 @@ public class GhostScript : MonoBehaviour
 				isInShowEffect = false;
 			}
 		}
-		else if(!isInShowEffect && timeCounter > 0) {
+		else if(!isInShowEffect && !isInHideEffect && timeCounter > 0) {
 			timeCounter -= Time.deltaTime;
 			if(timeCounter <= 0) {
 				timeCounter = 0;
@@ -45,6 +45,7 @@ public class GhostScript : MonoBehaviour
 			mShowCharacterEffectTimeCounter -= Time.deltaTime;
 			if(mShowCharacterEffectTimeCounter <= 0) {
 				mShowCharacterEffectTimeCounter = 0;
+				mCharacter.transform.localScale = Vector3.one;
 			}
 			else {
 				mCharacter.transform.localScale = new Vector3(1 - mShowCharacterEffectTimeCounter * 2, 1 - mShowCharacterEffectTimeCounter * 2, 1 - mShowCharacterEffectTimeCounter * 2);

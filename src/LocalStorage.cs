@@ -22,9 +22,10 @@ public class LocalStorage {
 	public static void SavePlayerData(string playerData) {
 		try{
 			// This constructor truncates the file, so each save replaces the whole content.
-			StreamWriter sw = new StreamWriter(GetDocumentsFile());
-			sw.WriteLine(playerData);
-			sw.Close();
+			using (StreamWriter sw = new StreamWriter(GetDocumentsFile())) {
+				sw.WriteLine(playerData);
+				sw.Close();
+			}
 		} catch (IOException e) {
 			Debug.LogError("Save error: " + e.Message);
 		}
@@ -49,14 +50,15 @@ public class LocalStorage {
 		if(isFileExists())
 		{
 			Debug.Log ("Loading player data from file");
-			StreamReader sr = new StreamReader(GetDocumentsFile());  
-			// ReadLine drops line breaks, so a multi-line save comes back joined into one line.
-			// The trailing newline from WriteLine is also lost.
-			while(sr.EndOfStream == false) {
-				playerData += sr.ReadLine();
-			}
+			using (StreamReader sr = new StreamReader(GetDocumentsFile())) {
+				// ReadLine drops line breaks, so a multi-line save comes back joined into one line.
+				// The trailing newline from WriteLine is also lost.
+				while(sr.EndOfStream == false) {
+					playerData += sr.ReadLine();
+				}
 
-			sr.Close();             
+				sr.Close();
+			}
 		}
 		else
 		{

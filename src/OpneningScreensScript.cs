@@ -533,6 +533,7 @@ public class OpneningScreensScript : MonoBehaviour
     void OnNotEnoughStarsMessageClose(object obj)
     {
         Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageButton3Click", OnNotEnoughStarsMessageClose);
+        Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageHideAnimationFinished", OnPopupScreenHideAnimationFinished);
         SetScreenState(OpeningScreenState.LevelSelection);
     }
 
@@ -661,7 +662,7 @@ public class OpneningScreensScript : MonoBehaviour
             mBossMinStarsText = string.Format(LangScript.getString("LEVELS_SCREEN__NOT_ENOUGH_STARS_FOR_BOSS"), minStarsForThisBoss);
             SetScreenState(OpeningScreenState.NotEnoughStarsForBoss);
         }
-        else if (Singleton<GameManager>.Instance.playerData.energySystem.enabled && 
+        else if (!Singleton<GameManager>.Instance.playerData.energySystem.enabled || 
                  Singleton<GameManager>.Instance.playerData.energySystem.currentCount > 0)
         {
             Singleton<GameManager>.Instance.currentWorld = worldNumber;

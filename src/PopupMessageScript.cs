@@ -23,6 +23,7 @@ public class PopupMessageScript : MonoBehaviour {
     private Text mButton3Text;
 
     RectTransform mMessagePanelRectTransform;
+    Vector2 mOkPanelSize;
 
     private Type mType;
 
@@ -87,6 +88,7 @@ public class PopupMessageScript : MonoBehaviour {
             if (gameObject.transform.GetChild(i).name == "MessagePanel")
             {
                 mMessagePanelRectTransform = gameObject.transform.GetChild(i) as RectTransform;
+                mOkPanelSize = mMessagePanelRectTransform.sizeDelta;
             }
         }
     }
@@ -118,6 +120,7 @@ public class PopupMessageScript : MonoBehaviour {
 
         if (mType == Type.Ok)
         {
+            mMessagePanelRectTransform.sizeDelta = mOkPanelSize;
             mButton1.gameObject.SetActive(false);
             mButton2.gameObject.SetActive(false);
             mButton3.gameObject.SetActive(true);
@@ -128,8 +131,7 @@ public class PopupMessageScript : MonoBehaviour {
         }
         else if (mType == Type.RateUs)
         {
-            // Panel size is set per type except Ok, which keeps whatever size the previous pop-up
-            // left.
+            // Panel size is set per type; Ok takes the panel's size in the scene.
             mMessagePanelRectTransform.sizeDelta = new Vector2(800, 600);
             mButton1.gameObject.SetActive(true);
             mButton2.gameObject.SetActive(true);

@@ -20,6 +20,7 @@ public class SettingsScript : MonoBehaviour {
 
     private GameObject mAboutTextPanel;
     private bool mBScrollingText;
+    private bool mBAboutShown;
     private bool bClosing = false;
 
 	void Start () {
@@ -80,6 +81,7 @@ public class SettingsScript : MonoBehaviour {
         // Clearing the flag here also stops scrolling when the player closes settings by hand
         // before the text finishes.
         mBScrollingText = false;
+        mBAboutShown = false;
     }
 
     public void OnToggleSounds()
@@ -120,8 +122,9 @@ public class SettingsScript : MonoBehaviour {
     {
         Singleton<AnalyticsUtils>.Instance.SendClickAction(AnalyticsUtils.CLICK_ABOUT);
         GetComponent<Animator>().Play("ShowAboutPageAnimation");
+        mBAboutShown = true;
         // Scrolling starts one second after the page animation begins, giving the show animation
-        // time to play.
+        // time to play, unless the settings were closed meanwhile.
         Invoke("StartScrolling", 1.0f);
 
         // Resets the text to its start position on every opening, so a second visit scrolls from
@@ -142,7 +145,7 @@ public class SettingsScript : MonoBehaviour {
 
     void StartScrolling()
     {
-        mBScrollingText = true;
+        mBScrollingText = mBAboutShown;
     }
 
     void PrepareToClose()

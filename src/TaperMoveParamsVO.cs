@@ -83,6 +83,7 @@ public class TaperMoveParamsVO {
 				+ ",\"ml\":\"" + movementLength + "\""
 				+ ",\"wi\":\"" + waitInTime + "\""
 				+ ",\"wo\":\"" + waitOutTime + "\""
+				+ ",\"md\":\"" + (int)mMoveDirection + "\""
 				+ ",\"st\":\"" + startMoveTime.ToString() + "\"" 
 				+ ",\"ti\":\"" + triggerIndex.ToString() + "\"" 
 				+ ",\"ts\":\"" + (int)triggerInitialState + "\"";

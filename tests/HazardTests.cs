@@ -169,6 +169,18 @@ public class HazardTests
 			Assert.Contains("Log trigger activated", on);
 			Assert.True(Count(on, "Adding fire to fire spitter") > 0);
 			Assert.Contains("sound: log_out_sound", on);
+
+			// Fireballs that live longer than the spitter's interval each fly on their own.
+			Find("FireSpitter(Clone)").transform.parent.GetComponent<TaperScript>().mTaperParams.fireSpitterParams.duration = 3f;
+			for (int shots = 0; shots < 2; )
+				if (game.Run("wait 0.05").Contains("Adding fire to fire spitter")) shots++;
+			game.Run("wait 0.5");
+			GameObject[] fireballs = Host.AllObjects.Where(g => g.name == "GhostFireball(Clone)" && g.activeInHierarchy).ToArray();
+			float[] angles = fireballs.Select(Angle).ToArray();
+			game.Run("wait 0.25");
+			Assert.Equal(2, fireballs.Length);
+			for (int i = 0; i < fireballs.Length; i++)
+				Assert.InRange(System.Math.Abs(Angle(fireballs[i]) - angles[i]), 0.2f, 0.3f);
 		}
 	}
 

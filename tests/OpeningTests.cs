@@ -140,6 +140,11 @@ public class OpeningTests
 			output = game.Run("click LevelBoxUI(Clone)\nwait 1\nscreen");
 			Assert.Contains("popup: Need more lives?", output);
 			Assert.DoesNotContain("GoingToGame", output);
+			// With the lives turned off the level plays.
+			Player.energySystem.enabled = false;
+			Singleton<GameManager>.Instance.SaveData();
+			Assert.Contains("scene: GameScene", game.Start(Levels + "click LevelBoxUI(Clone)\nwait 3\nscreen"));
+			Assert.Equal(GameManager.GameState.GameRunning, Singleton<GameManager>.Instance.gameState);
 		}
 	}
 
@@ -149,10 +154,11 @@ public class OpeningTests
 		using (GameRun game = new GameRun())
 		{
 			game.Start("wait 0.1");
-			// The bird furthest right flies on to the left edge, where it comes back from the right.
-			Transform bird = All("BirdImage(Clone)").Select(g => g.transform).OrderBy(t => t.localPosition.x).Last();
-			float birdX = bird.localPosition.x;
+			// The bird furthest right flies on to the left edge, where it comes back from the right
+			// (one already back there may wait a second before it flies).
 			float right = Constants.SCREEN_WIDTH / 2f * 1.3f;
+			Transform bird = All("BirdImage(Clone)").Select(g => g.transform).Where(t => t.localPosition.x < right).OrderBy(t => t.localPosition.x).Last();
+			float birdX = bird.localPosition.x;
 			game.Run("wait 0.1");
 			Assert.True(bird.localPosition.x < birdX);
 			bird.localPosition = new Vector3(-right - 1f, 0f, 0f);

@@ -46,6 +46,14 @@ public class PlayTests
 			Assert.InRange(Ran(game, "hold LeftArrow 0.25"), -0.3f, -0.2f);
 			Assert.InRange(Ran(game, "pointer down GamePanel -100 -700\nwait 0.5\npointer up GamePanel -100 -700"), 0.45f, 0.55f);
 			Assert.InRange(Ran(game, "pointer down GamePanel -400 -700\nwait 0.5\npointer up GamePanel -400 -700\nwait 0.5"), -0.55f, -0.45f);
+			// A finger sliding within the right zone asks to go right once; one slid in from the gap
+			// stops the dragon when it is lifted.
+			int goRight = 0;
+			EventManagerScript.Instance.StartListening("event_characterGoRight", o => goRight++);
+			game.Run("pointer down GamePanel -100 -700\npointer drag GamePanel -120 -700\npointer drag GamePanel -140 -700\npointer up GamePanel -140 -700");
+			Assert.Equal(1, goRight);
+			game.Run("pointer down GamePanel 100 -700\npointer drag GamePanel -100 -700\nwait 0.25\npointer up GamePanel -100 -700");
+			Assert.Equal(0f, Ran(game, "wait 0.5"));
 
 			Assert.Contains("sound: jump_sound", game.Run("key Z"));
 			Assert.True(DragonAnimator.GetBool("isJumping"));
@@ -79,6 +87,9 @@ public class PlayTests
 			Assert.Null(GameObject.Find("Bomb(Clone)"));
 			game.Run("send GameScene OnRestartGame");
 			Assert.Equal(1, Manager.playerData.worldsInfo[0].levels[3].explodeWithShield);
+			// Three of four stars are short of the second star's 0.8 place: it stays off.
+			game.StartLevel(2, "touch Dragon coin\ntouch Dragon coin\ntouch Dragon coin");
+			Assert.Equal("star-off", Sprite("Star2Image"));
 		}
 	}
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -60,6 +61,31 @@ public class ProjectClassesTests
 			Assert.Contains("Error loading data, using default data", game.Start());
 			PlayerDataVO defaults = new PlayerDataVO();
 			Assert.Equal(Plain(defaults).Replace(defaults.general.userId, ""), Plain(Data).Replace(Data.general.userId, ""));
+		}
+	}
+
+	[Fact]
+	public void AFloorWrittenOutReadsBackWithItsHeightsAndMovingTilesInACommaCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			FloorDataVO floor = new FloorDataVO(3);
+			floor.taperParams[0].height = 0.5f;
+			floor.taperParams[1].moveParams = new TaperMoveParamsVO(1, (int)TaperUtils.MovementType.Up, 0f);
+			floor.taperParams[1].moveParams.mMoveDirection = TaperUtils.MoveDirection.Down;
+			string text = floor.convertToXMLStr();
+			Assert.DoesNotContain(",]", text);
+			SimpleJSON.JSONNode node = SimpleJSON.JSON.Parse(text);
+			Assert.Equal(3, node["height"].Count);
+			Assert.Equal(0.5f, node["height"][0].AsFloat);
+			Assert.Equal(1, node["movingTapers"].Count);
+			Assert.Equal((int)TaperUtils.MoveDirection.Down, node["movingTapers"][0]["md"].AsInt);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
 		}
 	}
 
