@@ -14,7 +14,7 @@ public class FloorPlaneScript : MonoBehaviour {
 	void OnTriggerEnter (Collider other) {
 		
 		if (other.gameObject.tag == Constants.TAG__BAD_BALL) {
-			EventManagerScript.Instance.TriggerEvent ("event_destroyBadBall", other.gameObject);
+			EventManagerScript.Instance.TriggerEvent (EventManagerScript.EVENT__DESTROY_BAD_BALL, other.gameObject);
 		}
 	}
 }

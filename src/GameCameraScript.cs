@@ -9,7 +9,7 @@ public class GameCameraScript : MonoBehaviour {
 	void OnTriggerEnter (Collider collider) {
 
 		if (collider.gameObject.tag.Equals(Constants.TAG__CHARACTER)) {
-			EventManagerScript.Instance.TriggerEvent ("event_characterHitCamera",collider.gameObject);
+			EventManagerScript.Instance.TriggerEvent (EventManagerScript.EVENT__CHARACTER_HIT_CAMERA,collider.gameObject);
 		}
 
 	}

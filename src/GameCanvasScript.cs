@@ -144,10 +144,10 @@ public class GameCanvasScript : MonoBehaviour
 		mTimeOverIsShownTime = 0;
 
 		//add listeners
-		EventManagerScript.Instance.StartListening("event_startCountChange", OnStarsCountChanged);
-		EventManagerScript.Instance.StartListening("event_CountEnergyChange", OnEnergyChange);
-		EventManagerScript.Instance.StartListening("event_gameTimeTick", OnGameTimerTick);
-		EventManagerScript.Instance.StartListening("event_gameTimmeAdded", OnGameTimeAdded);
+		EventManagerScript.Instance.StartListening(EventManagerScript.EVENT__STARS_COUNT_CHANGE, OnStarsCountChanged);
+		EventManagerScript.Instance.StartListening(EventManagerScript.EVENT__ENERGY_SYSTEM__COUNT_CHANGE, OnEnergyChange);
+		EventManagerScript.Instance.StartListening(EventManagerScript.EVENT__GAME_TIME_TICK, OnGameTimerTick);
+		EventManagerScript.Instance.StartListening(EventManagerScript.EVENT__GAME_TIME_ADDED, OnGameTimeAdded);
     }
 
 	//event

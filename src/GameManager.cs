@@ -109,7 +109,7 @@ public class GameManager : Singleton<GameManager>
             _currentLevelNumOfStars = value;
             Debug.Log("currentLevelNumOfStars: " + _currentLevelNumOfStars);
             // Listeners get the new count on every set, even when the value does not change.
-            EventManagerScript.Instance.TriggerEvent("event_startCountChange", _currentLevelNumOfStars);
+            EventManagerScript.Instance.TriggerEvent(EventManagerScript.EVENT__STARS_COUNT_CHANGE, _currentLevelNumOfStars);
         }
     }
 

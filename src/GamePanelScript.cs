@@ -64,7 +64,7 @@ public class GamePanelScript : MonoBehaviour, IDragHandler, IPointerDownHandler,
                 mRightImage.sprite = mRightButtonUpSprite;
                 mLeftRightPointerId = -20;
 
-                EventManagerScript.Instance.TriggerEvent("event_characterStop", null);
+                EventManagerScript.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_STOP, null);
             }
             else if (data.pointerId == mJumpPointerId)
             {
@@ -98,7 +98,7 @@ public class GamePanelScript : MonoBehaviour, IDragHandler, IPointerDownHandler,
                         mLeftImage.sprite = mLeftButtonDownSprite;
                         mLeftRightPointerId = data.pointerId;
 
-                        EventManagerScript.Instance.TriggerEvent("event_characterGoLeft", null);
+                        EventManagerScript.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_GO_LEFT, null);
                     }
                 }
                 else if (localPos.x < 40f && localPos.x > -290f)
@@ -108,7 +108,7 @@ public class GamePanelScript : MonoBehaviour, IDragHandler, IPointerDownHandler,
                         mRightImage.sprite = mRightButtonDownSprite;
                         mLeftRightPointerId = data.pointerId;
 
-                        EventManagerScript.Instance.TriggerEvent("event_characterGoRight", null);
+                        EventManagerScript.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_GO_RIGHT, null);
                     }
                 }
                 else if (localPos.x < 530f && localPos.x > 240f
@@ -117,7 +117,7 @@ public class GamePanelScript : MonoBehaviour, IDragHandler, IPointerDownHandler,
                     mJumpImage.sprite = mJumpButtonDownSprite;
                     mJumpPointerId = data.pointerId;
 
-                    EventManagerScript.Instance.TriggerEvent("event_characterJump", null);
+                    EventManagerScript.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_JUMP, null);
                 }
             }
         }
@@ -153,13 +153,13 @@ public class GamePanelScript : MonoBehaviour, IDragHandler, IPointerDownHandler,
                     {
                         mRightImage.sprite = mRightButtonUpSprite;
                         mLeftImage.sprite = mLeftButtonDownSprite;
-                        EventManagerScript.Instance.TriggerEvent("event_characterGoLeft", null);
+                        EventManagerScript.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_GO_LEFT, null);
                     }
                     else if (mLeftImage.sprite == mLeftButtonUpSprite)
                     {
                         mLeftImage.sprite = mLeftButtonDownSprite;
                         mLeftRightPointerId = data.pointerId;
-                        EventManagerScript.Instance.TriggerEvent("event_characterGoLeft", null);
+                        EventManagerScript.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_GO_LEFT, null);
                     }
                 }
                 else if (localPos.x < 40f && localPos.x > -290f)
@@ -168,13 +168,13 @@ public class GamePanelScript : MonoBehaviour, IDragHandler, IPointerDownHandler,
                     {
                         mLeftImage.sprite = mLeftButtonUpSprite;
                         mRightImage.sprite = mRightButtonDownSprite;
-                        EventManagerScript.Instance.TriggerEvent("event_characterGoRight", null);
+                        EventManagerScript.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_GO_RIGHT, null);
                     }
                     else if (mRightImage.sprite == mRightButtonUpSprite)
                     {
                         mRightImage.sprite = mRightButtonDownSprite;
                         mLeftRightPointerId = data.pointerId;
-                        EventManagerScript.Instance.TriggerEvent("event_characterGoRight", null);
+                        EventManagerScript.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_GO_RIGHT, null);
                     }
                 }
             }

@@ -332,7 +332,7 @@ public class GameScript : MonoBehaviour
 
     private IEnumerator HandleGameTimer()
     {
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_gameTimeTick", mGameTimeCounter);
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__GAME_TIME_TICK, mGameTimeCounter);
         while (mGameTimeCounter > 0)
         {
             // WaitForSeconds uses scaled time, so setting timeScale to 0 in PauseGame also stops
@@ -341,7 +341,7 @@ public class GameScript : MonoBehaviour
             mGameTimeCounter--;
             if (!mIsCharacterDead)
             {
-                Singleton<EventManagerScript>.Instance.TriggerEvent("event_gameTimeTick", mGameTimeCounter);
+                Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__GAME_TIME_TICK, mGameTimeCounter);
             }
             // Ticks only in the last seconds, and not on the final 0, where the buzzer plays
             // instead.
@@ -375,39 +375,39 @@ public class GameScript : MonoBehaviour
     {
         return new Dictionary<string, UnityAction<object>>
         {
-            { "event_taperCollision", onTaperCollision },
-            { "event_characterCollisionWithBadBall", onCharacterCollisionWithBadBall },
-            { "event_activateProtectionDome", onActivateProtectionDome },
-            { "event_CreateBadBall", onCreateBadBall },
-            { "event_destroyBadBall", onDestroyBadBall },
-            { "event_badBallReachExit", onBadBallReachExit },
-            { "event_characterHitLog", onCharacterHitLog },
-            { "event_characterCollectStar", onCharacterCollectStar },
-            { "event_characterReachFlag", onCharacterReachFlag },
-            { "event_characterTouchBomb", onCharacterTouchBomb },
-            { "event_characterHitFireball", onCharacterHitFireball },
-            { "event_characterTouchFastForward", onCharacterTouchFastForward },
-            { "event_characterTouchJumper", onCharacterTouchJumper },
-            { "event_characterTouchGhost", onCharacterTouchGhost },
-            { "event_characterTouchCheckpoint", onCharacterTouchCheckpoint },
-            { "event_characterHitCamera", onCharacterHitCamera },
-            { "event_characterGoRight", onCharacterGoRight },
-            { "event_characterStop", onCharacterStop },
-            { "event_characterGoLeft", onCharacterGoLeft },
-            { "event_characterJump", onCharacterJump },
-            { "event_deathAnimationFinished", onDeathAnimationFinished },
-            { "event_hitAnimationFinished", onHitAnimationFinished },
-            { "event_idleAnimationFinished", onIdleAnimationFinished },
-            { "event_ghostCreated", onGhostCreated },
-            { "event_ghostFireCreated", onGhostFireCreated },
-            { "event_fireSpitterFire", onFireSpitterFire },
-            { "event_characterTriggerTaperEnter", OnCharacterTriggerTaperEnter },
-            { "event_characterTriggerTaperExit", OnCharacterTriggerTaperExit },
-            { "event_characterResizeBig", OnCharacterResizeBig },
-            { "event_characterResizeSmall", OnCharacterResizeSmall },
-            { "event_poofAnimationFinished", OnPoofAnimationFinished },
-            { "event_triggerElement", OnTriggerElement },
-            { "event_timerItem", OnTimerItem },
+            { EventManagerScript.EVENT__TAPER_COLLISION, onTaperCollision },
+            { EventManagerScript.EVENT__CHARACTER_COLLISION_WITH_BAD_BALL, onCharacterCollisionWithBadBall },
+            { EventManagerScript.EVENT__ACTIVATE_PROTECTION_DOME, onActivateProtectionDome },
+            { EventManagerScript.EVENT__CREATE_BAD_BALL, onCreateBadBall },
+            { EventManagerScript.EVENT__DESTROY_BAD_BALL, onDestroyBadBall },
+            { EventManagerScript.EVENT__BAD_BALL_REACH_EXIT, onBadBallReachExit },
+            { EventManagerScript.EVENT__CHARACTER_HIT_LOG, onCharacterHitLog },
+            { EventManagerScript.EVENT__CHARACTER_COLLECT_STAR, onCharacterCollectStar },
+            { EventManagerScript.EVENT__CHARACTER_REACH_FLAG, onCharacterReachFlag },
+            { EventManagerScript.EVENT__CHARACTER_TOUCH_BOMB, onCharacterTouchBomb },
+            { EventManagerScript.EVENT__CHARACTER_HIT_FIREBALL, onCharacterHitFireball },
+            { EventManagerScript.EVENT__CHARACTER_TOUCH_FAST_FORWARD, onCharacterTouchFastForward },
+            { EventManagerScript.EVENT__CHARACTER_TOUCH_JUMPER, onCharacterTouchJumper },
+            { EventManagerScript.EVENT__CHARACTER_TOUCH_GHOST, onCharacterTouchGhost },
+            { EventManagerScript.EVENT__CHARACTER_TOUCH_CHECKPOINT, onCharacterTouchCheckpoint },
+            { EventManagerScript.EVENT__CHARACTER_HIT_CAMERA, onCharacterHitCamera },
+            { EventManagerScript.EVENT__CHARACTER_GO_RIGHT, onCharacterGoRight },
+            { EventManagerScript.EVENT__CHARACTER_STOP, onCharacterStop },
+            { EventManagerScript.EVENT__CHARACTER_GO_LEFT, onCharacterGoLeft },
+            { EventManagerScript.EVENT__CHARACTER_JUMP, onCharacterJump },
+            { EventManagerScript.EVENT__DEATH_ANIMATION_FINISHED, onDeathAnimationFinished },
+            { EventManagerScript.EVENT__HIT_ANIMATION_FINISHED, onHitAnimationFinished },
+            { EventManagerScript.EVENT__IDLE_ANIMATION_FINISHED, onIdleAnimationFinished },
+            { EventManagerScript.EVENT__GHOST_CREATED, onGhostCreated },
+            { EventManagerScript.EVENT__GHOST_FIRE_CREATED, onGhostFireCreated },
+            { EventManagerScript.EVENT__FIRE_SPITTER_FIRE, onFireSpitterFire },
+            { EventManagerScript.EVENT__CHARACTER_TRIGGER_TAPER_ENTER, OnCharacterTriggerTaperEnter },
+            { EventManagerScript.EVENT__CHARACTER_TRIGGER_TAPER_EXIT, OnCharacterTriggerTaperExit },
+            { EventManagerScript.EVENT__CHARACTER_RESIZE_BIG, OnCharacterResizeBig },
+            { EventManagerScript.EVENT__CHARACTER_RESIZE_SMALL, OnCharacterResizeSmall },
+            { EventManagerScript.EVENT__POOF_ANIMATION_FINISHED, OnPoofAnimationFinished },
+            { EventManagerScript.EVENT__TRIGGER_ELEMENT, OnTriggerElement },
+            { EventManagerScript.EVENT__TIMER_ITEM, OnTimerItem },
         };
     }
 
@@ -1838,7 +1838,7 @@ public class GameScript : MonoBehaviour
         taperScript.ItemCollected();
         mGameCanvasAnimator.Play("TimeAddedAnimation");
         Singleton<AudioManager>.Instance.playPickupCoinSound();
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_gameTimmeAdded", new int[] { mGameTimeCounter, secondsAdded });
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__GAME_TIME_ADDED, new int[] { mGameTimeCounter, secondsAdded });
     }
 
     private void onCharacterGoRight(object obj)

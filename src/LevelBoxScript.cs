@@ -134,7 +134,7 @@ public class LevelBoxScript : MonoBehaviour, IPointerClickHandler {
 		//check if level is open
 		if (mLevelInfo != null && mLevelInfo.started)
 		{
-			EventManagerScript.Instance.TriggerEvent("event_levelSelected", mPendingLevelIndex);
+			EventManagerScript.Instance.TriggerEvent(EventManagerScript.EVENT__LEVEL_SELECTED, mPendingLevelIndex);
 		}
 	}
 }

@@ -129,9 +129,9 @@ public class LevelsSelectionScript : MonoBehaviour {
 
 		mTowers = GameObject.Find("Towers");
 
-		EventManagerScript.Instance.StartListening("event_timeEnergyChange", OnEnergyChange);
-		EventManagerScript.Instance.StartListening("event_CountEnergyChange", OnEnergyChange);
-		EventManagerScript.Instance.StartListening("event_inAppPurchaseCompleted", OnInAppPurchaseFinished);
+		EventManagerScript.Instance.StartListening(EventManagerScript.EVENT__ENERGY_SYSTEM__TIME_CHANGE, OnEnergyChange);
+		EventManagerScript.Instance.StartListening(EventManagerScript.EVENT__ENERGY_SYSTEM__COUNT_CHANGE, OnEnergyChange);
+		EventManagerScript.Instance.StartListening(EventManagerScript.EVENT__IN_APP_PURCHASE_COMPLETE, OnInAppPurchaseFinished);
 
 		// Fills the energy count and timer once before any event arrives.
 		OnEnergyChange(null);
@@ -295,7 +295,7 @@ public class LevelsSelectionScript : MonoBehaviour {
 		bool wasEnergyInAppCompleted = (bool)obj;
 		// The listener stops after the first completion, whether or not it was the energy
 		// purchase.
-		EventManagerScript.Instance.StopListening("event_inAppPurchaseCompleted", OnInAppPurchaseFinished);
+		EventManagerScript.Instance.StopListening(EventManagerScript.EVENT__IN_APP_PURCHASE_COMPLETE, OnInAppPurchaseFinished);
 
 		if (wasEnergyInAppCompleted)
 		{

@@ -48,7 +48,7 @@ public class MyIAPManager : Singleton<MyIAPManager>, IStoreListener
 					Singleton<GameManager>.Instance.playerData.energySystem.currentCount = Singleton<GameManager>.Instance.playerData.energySystem.maxCount;
 					Singleton<GameManager>.Instance.SaveData();
 					
-					Singleton<EventManagerScript>.Instance.TriggerEvent("event_inAppPurchaseCompleted", true);
+					Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__IN_APP_PURCHASE_COMPLETE, true);
 				}
 			}
 			
@@ -65,7 +65,7 @@ public class MyIAPManager : Singleton<MyIAPManager>, IStoreListener
 	public PurchaseProcessingResult ProcessPurchase (PurchaseEventArgs e) {
 		Debug.Log("Purchace complete!");
 		
-		Singleton<EventManagerScript>.Instance.TriggerEvent("event_inAppPurchaseCompleted", true);
+		Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__IN_APP_PURCHASE_COMPLETE, true);
 		
 		return PurchaseProcessingResult.Complete;
 	}
@@ -73,7 +73,7 @@ public class MyIAPManager : Singleton<MyIAPManager>, IStoreListener
 	//define what happens when a purchase fails
 	public void OnPurchaseFailed (Product i, PurchaseFailureReason p) {
 		Debug.Log("Purchase failed: " + p.ToString());
-		Singleton<EventManagerScript>.Instance.TriggerEvent("event_inAppPurchaseCompleted", false);
+		Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__IN_APP_PURCHASE_COMPLETE, false);
 	}
 	
 	//call the purchase of the full version

@@ -94,27 +94,27 @@ public class OpneningScreensScript : MonoBehaviour
                     // from settings we do something special
                     if (mCurrentOpeningScreenState == OpeningScreenState.ShowSettings)
                     {
-                        Singleton<EventManagerScript>.Instance.StartListening("event_onSettingsHideAnimationFinished", OnSettingHideAnimationFinished);
+                        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__ON_SETTINGS_HIDE_ANIMATION_FINISHED, OnSettingHideAnimationFinished);
                         mSettingAnimator.Play("HideSettingsAnimation");
                     }
                     else
                     {
                         // Opening message prompt for user to rate us
                         mPopupMessageScript.ShowPopup(LangScript.getString("PLEASE_RATE_US"), PopupMessageScript.Type.RateUs);
-                        Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageShowAnimationFinished", OnRateScreenShowAnimationFinished);
+                        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_SHOW_ANIMATION_FINISHED, OnRateScreenShowAnimationFinished);
                         SetTransition(true);
                     }
                     break;
                 case OpeningScreenState.ShowQuitMessage:
                     // Opening message prompt for user to quit
                     mPopupMessageScript.ShowPopup(LangScript.getString("WELCOE_SCREEN__ARE_YOU_SURE_QUIT"), PopupMessageScript.Type.QuitYesNo);
-                    Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageShowAnimationFinished", OnQuitScreenShowAnimationFinished);
+                    Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_SHOW_ANIMATION_FINISHED, OnQuitScreenShowAnimationFinished);
                     SetTransition(true);
                     break;
                 case OpeningScreenState.ShowSettings:
 					Singleton<AnalyticsUtils>.Instance.SendScreenEvent(AnalyticsUtils.SCREEN_SETTINGS);
                     mSettingsCanvas.enabled = true;
-                    Singleton<EventManagerScript>.Instance.StartListening("event_onSettingsShowAnimationFinished", OnSettingShowAnimationFinished);
+                    Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__ON_SETTINGS_SHOW_ANIMATION_FINISHED, OnSettingShowAnimationFinished);
                     mSettingAnimator.Play("ShowSettingsAnimation");
                     Singleton<AudioManager>.Instance.playPopupSound();
                     SetTransition(true);
@@ -145,7 +145,7 @@ public class OpneningScreensScript : MonoBehaviour
                     }
                     else if (mCurrentOpeningScreenState == OpeningScreenState.ShowSettings)
                     {
-                        Singleton<EventManagerScript>.Instance.StartListening("event_onSettingsHideAnimationFinished", OnSettingHideAnimationFinished);
+                        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__ON_SETTINGS_HIDE_ANIMATION_FINISHED, OnSettingHideAnimationFinished);
                         mSettingAnimator.Play("HideSettingsAnimation");
                     }
                     
@@ -198,14 +198,14 @@ public class OpneningScreensScript : MonoBehaviour
 						Singleton<AnalyticsUtils>.Instance.SendClickAction(AnalyticsUtils.CLICK_ADD_LIVES_FULL);
                         mPopupMessageScript.ShowPopup(LangScript.getString("LEVELS_SCREEN__PLUS_TEXT_FULL"), PopupMessageScript.Type.PlusFull);
                     }
-                    Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageShowAnimationFinished", OnEnergyMessageShowAnimationFinished);
+                    Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_SHOW_ANIMATION_FINISHED, OnEnergyMessageShowAnimationFinished);
                     SetTransition(true);
                     break;
                 // No transition flag is set here, so back stays enabled; onBackPressed has no
                 // branch for this state, and only the OK button closes it.
                 case OpeningScreenState.NotEnoughStarsForBoss:
                     mPopupMessageScript.ShowPopup(mBossMinStarsText, PopupMessageScript.Type.Ok);
-                    Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageButton3Click", OnNotEnoughStarsMessageClose);
+                    Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON3_CLICK, OnNotEnoughStarsMessageClose);
                     break;
             }
 
@@ -257,7 +257,7 @@ public class OpneningScreensScript : MonoBehaviour
         Singleton<AudioManager>.Instance.playOpeningScreenMusic();
         
         // Registered once and never removed here; level taps are handled in any state.
-        Singleton<EventManagerScript>.Instance.StartListening("event_levelSelected", OnLevelSelected);
+        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__LEVEL_SELECTED, OnLevelSelected);
     }
 
     // In 2 seconds, if we still on welcome screen we show the box.
@@ -369,11 +369,11 @@ public class OpneningScreensScript : MonoBehaviour
     void CloseRateUsMessage()
     {
         Singleton<AudioManager>.Instance.playClickSound();
-        Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageButton1Click", RateUsBoxYesPressed);
-        Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageButton2Click", RateUsBoxNoPressed);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON1_CLICK, RateUsBoxYesPressed);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON2_CLICK, RateUsBoxNoPressed);
         // Transition is cleared only after the popup finishes hiding, via
         // OnPopupScreenHideAnimationFinished.
-        Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageHideAnimationFinished", OnPopupScreenHideAnimationFinished);
+        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_HIDE_ANIMATION_FINISHED, OnPopupScreenHideAnimationFinished);
         SetScreenState(OpeningScreenState.WelcomeScreen);
     }
 
@@ -392,9 +392,9 @@ public class OpneningScreensScript : MonoBehaviour
     void CloseQuitMessage()
     {
 
-        Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageButton1Click", QuitMessageYesPressed);
-        Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageButton2Click", QuitMessageNoPressed);
-        Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageHideAnimationFinished", OnPopupScreenHideAnimationFinished);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON1_CLICK, QuitMessageYesPressed);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON2_CLICK, QuitMessageNoPressed);
+        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_HIDE_ANIMATION_FINISHED, OnPopupScreenHideAnimationFinished);
         SetScreenState(OpeningScreenState.WelcomeScreen);
     }
 
@@ -483,75 +483,75 @@ public class OpneningScreensScript : MonoBehaviour
 
     public void OnPopupScreenHideAnimationFinished(object obj)
     {
-        Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageHideAnimationFinished", OnPopupScreenHideAnimationFinished);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_HIDE_ANIMATION_FINISHED, OnPopupScreenHideAnimationFinished);
         SetTransition(false);
     }
 
     public void OnRateScreenShowAnimationFinished(object obj)
     {
         SetTransition(false);
-        Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageShowAnimationFinished", OnRateScreenShowAnimationFinished);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_SHOW_ANIMATION_FINISHED, OnRateScreenShowAnimationFinished);
         // Buttons are wired only after the show animation so a click mid-animation does nothing.
-        Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageButton1Click", RateUsBoxYesPressed);
-        Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageButton2Click", RateUsBoxNoPressed);
+        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON1_CLICK, RateUsBoxYesPressed);
+        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON2_CLICK, RateUsBoxNoPressed);
     }
 
     public void OnQuitScreenShowAnimationFinished(object obj)
     {
         SetTransition(false);
-        Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageShowAnimationFinished", OnQuitScreenShowAnimationFinished);
-        Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageButton1Click", QuitMessageYesPressed);
-        Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageButton2Click", QuitMessageNoPressed);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_SHOW_ANIMATION_FINISHED, OnQuitScreenShowAnimationFinished);
+        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON1_CLICK, QuitMessageYesPressed);
+        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON2_CLICK, QuitMessageNoPressed);
     }
 
     public void OnEnergyMessageHideAnimationFinished(object obj)
     {
-        Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageHideAnimationFinished", OnEnergyMessageHideAnimationFinished);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_HIDE_ANIMATION_FINISHED, OnEnergyMessageHideAnimationFinished);
         SetTransition(false);
     }
 
     public void OnEnergyMessageShowAnimationFinished(object obj)
     {
         SetTransition(false);
-        Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageShowAnimationFinished", OnEnergyMessageShowAnimationFinished);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_SHOW_ANIMATION_FINISHED, OnEnergyMessageShowAnimationFinished);
         
 
         // Must mirror the unregistering in EnergyMessageClose, or handlers leak across popups.
         if (mPopupMessageScript.type == PopupMessageScript.Type.PlusFull)
         {
-            Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageButton1Click", EnergyMessageClose);
-            Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageButton2Click", EnergyMessageGoPremium);
+            Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON1_CLICK, EnergyMessageClose);
+            Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON2_CLICK, EnergyMessageGoPremium);
         }
         else if (mPopupMessageScript.type == PopupMessageScript.Type.PlusNotFull)
         {
-            Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageButton1Click", EnergyMessageWatchMovie);
-            Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageButton2Click", EnergyMessageGoPremium);
-            Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageCloseButtonClick", EnergyMessageClose);
+            Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON1_CLICK, EnergyMessageWatchMovie);
+            Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON2_CLICK, EnergyMessageGoPremium);
+            Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_CLOSE_BUTTON_CLICK, EnergyMessageClose);
         }
     }
 
     void OnNotEnoughStarsMessageClose(object obj)
     {
-        Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageButton3Click", OnNotEnoughStarsMessageClose);
-        Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageHideAnimationFinished", OnPopupScreenHideAnimationFinished);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON3_CLICK, OnNotEnoughStarsMessageClose);
+        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_HIDE_ANIMATION_FINISHED, OnPopupScreenHideAnimationFinished);
         SetScreenState(OpeningScreenState.LevelSelection);
     }
 
     void OnSettingShowAnimationFinished(object obj)
     {
-        Singleton<EventManagerScript>.Instance.StopListening("event_onSettingsShowAnimationFinished", OnSettingShowAnimationFinished);
-        Singleton<EventManagerScript>.Instance.StartListening("event_closeSettings", OnCloseSettings);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__ON_SETTINGS_SHOW_ANIMATION_FINISHED, OnSettingShowAnimationFinished);
+        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__CLOSE_SETTINGS, OnCloseSettings);
         SetTransition(false);
     }
 
     void OnSettingHideAnimationFinished(object obj)
     {
-        Singleton<EventManagerScript>.Instance.StopListening("event_onSettingsHideAnimationFinished", OnSettingHideAnimationFinished);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__ON_SETTINGS_HIDE_ANIMATION_FINISHED, OnSettingHideAnimationFinished);
         if (mCurrentOpeningScreenState == OpeningScreenState.RateUsBox)
         {
             // Opening message prompt for user to rate us
             mPopupMessageScript.ShowPopup(LangScript.getString("PLEASE_RATE_US"), PopupMessageScript.Type.RateUs);
-            Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageShowAnimationFinished", OnRateScreenShowAnimationFinished);
+            Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_SHOW_ANIMATION_FINISHED, OnRateScreenShowAnimationFinished);
             SetTransition(true);
         }
         else
@@ -563,7 +563,7 @@ public class OpneningScreensScript : MonoBehaviour
 
     void OnCloseSettings(object obj)
     {
-        Singleton<EventManagerScript>.Instance.StopListening("event_closeSettings", OnCloseSettings);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__CLOSE_SETTINGS, OnCloseSettings);
         SetScreenState(OpeningScreenState.WelcomeScreen);
     }
 
@@ -573,17 +573,17 @@ public class OpneningScreensScript : MonoBehaviour
         // Removes exactly the set registered for the popup type still shown.
         if (mPopupMessageScript.type == PopupMessageScript.Type.PlusFull)
         {
-            Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageButton1Click", EnergyMessageClose);
-            Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageButton2Click", EnergyMessageGoPremium);
+            Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON1_CLICK, EnergyMessageClose);
+            Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON2_CLICK, EnergyMessageGoPremium);
         }
         else if (mPopupMessageScript.type == PopupMessageScript.Type.PlusNotFull)
         {
-            Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageButton1Click", EnergyMessageWatchMovie);
-            Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageButton2Click", EnergyMessageGoPremium);
-            Singleton<EventManagerScript>.Instance.StopListening("event_popupMessageCloseButtonClick", EnergyMessageClose);
+            Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON1_CLICK, EnergyMessageWatchMovie);
+            Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON2_CLICK, EnergyMessageGoPremium);
+            Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__POPUP_MESSAGE_CLOSE_BUTTON_CLICK, EnergyMessageClose);
         }
 
-        Singleton<EventManagerScript>.Instance.StartListening("event_popupMessageHideAnimationFinished", OnEnergyMessageHideAnimationFinished);
+        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__POPUP_MESSAGE_HIDE_ANIMATION_FINISHED, OnEnergyMessageHideAnimationFinished);
         SetScreenState(OpeningScreenState.LevelSelection);
     }
 
@@ -593,7 +593,7 @@ public class OpneningScreensScript : MonoBehaviour
         // Popup is closed before the purchase starts; the refill happens later in
         // OnInAppPurchaseFinished.
         EnergyMessageClose(null);
-        Singleton<EventManagerScript>.Instance.StartListening("event_inAppPurchaseCompleted", OnInAppPurchaseFinished);
+        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__IN_APP_PURCHASE_COMPLETE, OnInAppPurchaseFinished);
         Singleton<MyIAPManager>.Instance.PurchaseUnlockFullVersion();
     }
 
@@ -601,7 +601,7 @@ public class OpneningScreensScript : MonoBehaviour
     {
         // The event payload is expected to be a bool; any other type throws here.
         bool success = (bool)obj;
-        Singleton<EventManagerScript>.Instance.StopListening("event_inAppPurchaseCompleted", OnInAppPurchaseFinished);
+        Singleton<EventManagerScript>.Instance.StopListening(EventManagerScript.EVENT__IN_APP_PURCHASE_COMPLETE, OnInAppPurchaseFinished);
 
         if (success)
         {

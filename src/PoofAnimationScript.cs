@@ -10,7 +10,7 @@ public class PoofAnimationScript : MonoBehaviour {
 
 
 	public void OnPoofAnimationFinished() {
-		Singleton<EventManagerScript>.Instance.TriggerEvent("event_poofAnimationFinished", null);	
+		Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__POOF_ANIMATION_FINISHED, null);	
 	}
 
 }

@@ -100,12 +100,12 @@ public class PopupMessageScript : MonoBehaviour {
 
     public void OnShowAnimationFinished()
     {
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_popupMessageShowAnimationFinished");
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__POPUP_MESSAGE_SHOW_ANIMATION_FINISHED);
     }
 
     public void OnHideAnimationFinished()
     {
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_popupMessageHideAnimationFinished");
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__POPUP_MESSAGE_HIDE_ANIMATION_FINISHED);
         // Disabling after the event fires means listeners still see the canvas enabled while
         // handling it.
         mPopupMessageCanvas.enabled = false;
@@ -205,25 +205,25 @@ public class PopupMessageScript : MonoBehaviour {
     void OnButton1Clicked()
     {
         Singleton<AudioManager>.Instance.playClickSound();
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_popupMessageButton1Click");
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON1_CLICK);
     }
 
     void OnButton2Clicked()
     {
         Singleton<AudioManager>.Instance.playClickSound();
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_popupMessageButton2Click");
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON2_CLICK);
     }
 
     void OnButton3Clicked()
     {
         Singleton<AudioManager>.Instance.playClickSound();
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_popupMessageButton3Click");
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__POPUP_MESSAGE_BUTTON3_CLICK);
     }
 
     void OnCloseButtonClicked()
     {
         Singleton<AudioManager>.Instance.playClickSound();
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_popupMessageCloseButtonClick");
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__POPUP_MESSAGE_CLOSE_BUTTON_CLICK);
     }
 
     /// <summary>

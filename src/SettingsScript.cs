@@ -65,19 +65,19 @@ public class SettingsScript : MonoBehaviour {
 
     public void OnSettingShowAnimationFinished()
     {
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_onSettingsShowAnimationFinished");
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__ON_SETTINGS_SHOW_ANIMATION_FINISHED);
     }
 
     public void OnSettingHideAnimationFinished()
     {
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_onSettingsHideAnimationFinished");
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__ON_SETTINGS_HIDE_ANIMATION_FINISHED);
     }
 
 
     public void OnCloseSettings()
     {
         Singleton<AudioManager>.Instance.playClickSound();
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_closeSettings");
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CLOSE_SETTINGS);
         // Clearing the flag here also stops scrolling when the player closes settings by hand
         // before the text finishes.
         mBScrollingText = false;

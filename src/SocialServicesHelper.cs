@@ -31,7 +31,7 @@ public class SocialServicesHelper : Singleton<SocialServicesHelper>
                 }
 
                 //Send result to manager
-                Singleton<EventManagerScript>.Instance.TriggerEvent("event_failedToSigninToSocialServicesResponse", success);
+                Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__TO_SIGNIN_TO_SOCIAL_SERVICES_RESPONSE, success);
             });
         } else {
             Debug.Log ("User already authenticated.");

@@ -88,7 +88,7 @@ public class TaperScript : MonoBehaviour
 						// The first shot comes after one second. Later shots use fireInterval.
 						mTaperParams.ghostParams.fireTimeCounter = 1.0f;
 					}
-					Singleton<EventManagerScript>.Instance.TriggerEvent ("event_ghostCreated", this);
+					Singleton<EventManagerScript>.Instance.TriggerEvent (EventManagerScript.EVENT__GHOST_CREATED, this);
 				}
 			
 			} else if (mTaperParams.ghostParams.isActive &&
@@ -102,7 +102,7 @@ public class TaperScript : MonoBehaviour
 						// happens after the ghost hides.
 						Animator ghostAnimator = mTaperParams.ghostParams.ghostGameObject.GetComponentInChildren<Animator> ();
 						ghostAnimator.Play ("CastSpell");
-						Singleton<EventManagerScript>.Instance.TriggerEvent ("event_ghostFireCreated", this);
+						Singleton<EventManagerScript>.Instance.TriggerEvent (EventManagerScript.EVENT__GHOST_FIRE_CREATED, this);
 					}
 				}
 				if (mTaperParams.ghostParams.timeCounter <= 0) {
@@ -117,7 +117,7 @@ public class TaperScript : MonoBehaviour
 				mTaperParams.fireSpitterParams.intervalTimeCounter -= Time.deltaTime;
 				if (mTaperParams.fireSpitterParams.intervalTimeCounter <= 0) {
 					// Send event
-					Singleton<EventManagerScript>.Instance.TriggerEvent ("event_fireSpitterFire", this);
+					Singleton<EventManagerScript>.Instance.TriggerEvent (EventManagerScript.EVENT__FIRE_SPITTER_FIRE, this);
 					// Trigger animation
 					Animator fireSpitterAnimator = mFireSpitterGameObject.GetComponent<Animator> ();
 					// Layer 0 at normalized time 0 restarts the animation even if the previous
@@ -177,7 +177,7 @@ public class TaperScript : MonoBehaviour
 				// only draws the interval and spawns nothing.
 				if (mNextBadBallCreationTime == -1 || mBadBallCreationTimeCounter > mNextBadBallCreationTime) {
 					if (mNextBadBallCreationTime != -1) {
-						Singleton<EventManagerScript>.Instance.TriggerEvent ("event_CreateBadBall", mTaperParams);
+						Singleton<EventManagerScript>.Instance.TriggerEvent (EventManagerScript.EVENT__CREATE_BAD_BALL, mTaperParams);
 					}
 					mNextBadBallCreationTime = UnityEngine.Random.Range (mTaperParams.ballEnterParams.creationIntervalMin, mTaperParams.ballEnterParams.creationIntervalMax);
 					mBadBallCreationTimeCounter = 0;
@@ -899,7 +899,7 @@ public class TaperScript : MonoBehaviour
 	void OnTriggerEnter (Collider other)
 	{
 		if (other.tag == Constants.TAG__BAD_BALL && mTaperParams.isBallExit) {
-			Singleton<EventManagerScript>.Instance.TriggerEvent ("event_badBallReachExit", other.gameObject);
+			Singleton<EventManagerScript>.Instance.TriggerEvent (EventManagerScript.EVENT__BAD_BALL_REACH_EXIT, other.gameObject);
 		}
 	}
 

@@ -61,7 +61,7 @@ public class WelcomeScreenScript : MonoBehaviour {
 
         // The listener receives a bool payload; only a true value swaps the buttons, a false one
         // leaves the sign-in button visible.
-        Singleton<EventManagerScript>.Instance.StartListening("event_failedToSigninToSocialServicesResponse", OnSigninToSocialResponse);
+        Singleton<EventManagerScript>.Instance.StartListening(EventManagerScript.EVENT__TO_SIGNIN_TO_SOCIAL_SERVICES_RESPONSE, OnSigninToSocialResponse);
 	}
 
     private void OnSigninToSocialResponse(object obj)

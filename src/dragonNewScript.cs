@@ -10,17 +10,17 @@ public class dragonNewScript : MonoBehaviour {
 
     public void OnIdleAnimationFinished()
     {
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_idleAnimationFinished");
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__IDLE_ANIMATION_FINISHED);
     }
 
     public void OnDeathAnimationFinished()
     {
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_deathAnimationFinished");
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__DEATH_ANIMATION_FINISHED);
     }
 
     public void OnHitAnimationnFinished()
     {
-        Singleton<EventManagerScript>.Instance.TriggerEvent("event_hitAnimationFinished");
+        Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__HIT_ANIMATION_FINISHED);
     }
 
     void OnTriggerEnter(Collider collider)
@@ -31,85 +31,85 @@ public class dragonNewScript : MonoBehaviour {
             // forward, jumper, taper floor, wall and trigger elements stay enabled and can fire on
             // every entry.
             collider.enabled = false;
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterCollectStar", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_COLLECT_STAR, collider.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__SHEILD))
         {
             collider.enabled = false;
             Singleton<AudioManager>.Instance.playPickupCoinSound();
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_activateProtectionDome", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__ACTIVATE_PROTECTION_DOME, collider.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__FLAG))
         {
             collider.enabled = false;
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterReachFlag", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_REACH_FLAG, collider.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__BOMB))
         {
             collider.enabled = false;
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterTouchBomb", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_TOUCH_BOMB, collider.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__FAST_FORWARD))
         {
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterTouchFastForward", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_TOUCH_FAST_FORWARD, collider.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__JUMPER))
         {
 
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterTouchJumper", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_TOUCH_JUMPER, collider.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__GHOST))
         {
             collider.enabled = false;
             // Ghost and checkpoint events pass the parent object, so these colliders must sit on a
             // child of the ghost or checkpoint.
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterTouchGhost", collider.gameObject.transform.parent.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_TOUCH_GHOST, collider.gameObject.transform.parent.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__CHECK_POINT))
         {
             collider.enabled = false;
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterTouchCheckpoint", collider.gameObject.transform.parent.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_TOUCH_CHECKPOINT, collider.gameObject.transform.parent.gameObject);
         }
 
         else if (collider.gameObject.tag.Equals(Constants.TAG__BAD_BALL))
         {
             collider.enabled = false;
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterCollisionWithBadBall", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_COLLISION_WITH_BAD_BALL, collider.gameObject);
         }
         // taperFloor
         else if (collider.gameObject.name.Equals("taperFloor"))
         {
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterTriggerTaperEnter", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_TRIGGER_TAPER_ENTER, collider.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__RESIZE_BIG))
         {
             collider.enabled = false;
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterResizeBig", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_RESIZE_BIG, collider.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__RESIZE_SMALL))
         {
             collider.enabled = false;
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterResizeSmall", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_RESIZE_SMALL, collider.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__GHOST_FIREBALL))
         {
             collider.enabled = false;
 
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterHitFireball", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_HIT_FIREBALL, collider.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__WALL))
         {
             // Walls raise the same enter and exit events as taper floors.
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterTriggerTaperEnter", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_TRIGGER_TAPER_ENTER, collider.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__TRIGGER_ELEMENT))
         {
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_triggerElement", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__TRIGGER_ELEMENT, collider.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__TIMER_ITEM))
         {
             collider.enabled = false;
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_timerItem", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__TIMER_ITEM, collider.gameObject);
         }
 
     }
@@ -119,11 +119,11 @@ public class dragonNewScript : MonoBehaviour {
         {
 
 
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterTriggerTaperExit", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_TRIGGER_TAPER_EXIT, collider.gameObject);
         }
         else if (collider.gameObject.tag.Equals(Constants.TAG__WALL))
         {
-            Singleton<EventManagerScript>.Instance.TriggerEvent("event_characterTriggerTaperExit", collider.gameObject);
+            Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__CHARACTER_TRIGGER_TAPER_EXIT, collider.gameObject);
         }
     }
     void OnCollisionEnter(Collision other)
@@ -149,7 +149,7 @@ public class dragonNewScript : MonoBehaviour {
 
                     TaperScript taper = other.gameObject.transform.parent.gameObject.GetComponent<TaperScript>();
                     taper.OnCharacterEnter();
-                    Singleton<EventManagerScript>.Instance.TriggerEvent("event_taperCollision", taper);
+                    Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__TAPER_COLLISION, taper);
                 }
         }
      
