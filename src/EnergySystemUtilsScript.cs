@@ -137,11 +137,7 @@ public class EnergySystemUtilsScript : Singleton<EnergySystemUtilsScript>
         System.DateTime time2 = System.DateTime.Now;
         System.TimeSpan diff = time2.Subtract(time1);
 
-        double totalSeconds = diff.TotalSeconds;
-
-        double rv = ((Singleton<GameManager>.Instance.playerData.energySystem.fillRateMin * 60) - totalSeconds);
-
-        return rv;
+        return (Singleton<GameManager>.Instance.playerData.energySystem.fillRateMin * 60) - diff.TotalSeconds;
     }
 
     /// <summary>

@@ -156,7 +156,7 @@ public class GameCanvasScript : MonoBehaviour
 		// A level without stars hides the bar and avoids dividing by zero.
 		if (GameManager.Instance.totalLevelNumOfStas > 0)
 		{
-			mBarWidth = STARS_PROGRESS_EMPTY_WIDTH + 387.0f * ((float)(GameManager.Instance.currentLevelNumOfStars)/(float)(GameManager.Instance.totalLevelNumOfStas));
+			mBarWidth = STARS_PROGRESS_EMPTY_WIDTH + 387.0f * ((float)GameManager.Instance.currentLevelNumOfStars/GameManager.Instance.totalLevelNumOfStas);
 			mStarsProgressBarRT.gameObject.SetActive(true);
 		}
 		else
@@ -295,7 +295,7 @@ public class GameCanvasScript : MonoBehaviour
 			mTimeOverIsShownTime -= Time.deltaTime;
 			// Integer overload: the angle is one of -2, -1, 0 or 1 degrees, never 2.
 			float shakeAngle = Random.Range(-2, 2);
-			((RectTransform)mTimeOverTextObject.transform).rotation = Quaternion.Euler(0, 0, shakeAngle);
+			mTimeOverTextObject.transform.rotation = Quaternion.Euler(0, 0, shakeAngle);
 		}
     }
 

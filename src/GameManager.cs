@@ -139,9 +139,7 @@ public class GameManager : Singleton<GameManager>
 
         // load levels data from JSON file
         TextAsset levelJSonAsset = (TextAsset)Resources.Load("levelData", typeof(TextAsset));
-        string jsonString = levelJSonAsset.text;
-        string sMessage = jsonString;
-        levelsDefinition = JSON.Parse(sMessage);
+        levelsDefinition = JSON.Parse(levelJSonAsset.text);
         Debug.Log("Number of levels in game: " + levelsDefinition["levels"].Count);
 
         // create data structures
@@ -206,7 +204,7 @@ public class GameManager : Singleton<GameManager>
             {
                 dragonGameObject = GameObject.Find("Dragon");
                 dragonPoofAnimation = GameObject.Find("poof_animation").GetComponent<Animator>();
-                dragonRockPoofAnimation = GameObject.Find("rock_poof").GetComponent<Animator>();;
+                dragonRockPoofAnimation = GameObject.Find("rock_poof").GetComponent<Animator>();
             }
 
             // A fresh GameScript is added on each call; gameFinished destroys the previous one
@@ -218,15 +216,15 @@ public class GameManager : Singleton<GameManager>
             {
                 if (canvasArray[i].name == "GameCanvas")
                 {
-                    mGameCanvas = (Canvas)canvasArray[i];
+                    mGameCanvas = canvasArray[i];
                 }
                 else if (canvasArray[i].name == "PausedGameCanvas")
                 {
-                    mPausedGameCanvas = (Canvas)canvasArray[i];
+                    mPausedGameCanvas = canvasArray[i];
                 }
                 else if (canvasArray[i].name == "WorldFinishedCanvas")
                 {
-                    mWorldFinishedCanvas = (Canvas)canvasArray[i];
+                    mWorldFinishedCanvas = canvasArray[i];
                 }
             }
 
@@ -343,7 +341,7 @@ public class GameManager : Singleton<GameManager>
                 AudioManager.Instance.stopRingOfFireSound();
                 AudioManager.Instance.playWorldCompleteMusic();
 
-                mFireworks = (GameObject)Instantiate((GameObject)Resources.Load("Fireworks"));
+                mFireworks = Instantiate((GameObject)Resources.Load("Fireworks"));
                 // Places the fireworks 15 units in front of the camera, then lowers them by 18
                 // units.
                 mFireworks.transform.position = Camera.main.transform.position + (Camera.main.transform.forward * 15.0f); 

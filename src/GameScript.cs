@@ -721,7 +721,7 @@ public class GameScript : MonoBehaviour
     private GameObject createATapper(FloorDataVO floorData, int floorIndex, int taperIndex, out float angle)
     {
         var levelData = Singleton<GameManager>.Instance.currentLevelData;
-        float fraction = (float)taperIndex / (float)levelData.taperPerFloor;
+        float fraction = (float)taperIndex / levelData.taperPerFloor;
         // Angles run negative with the index, so higher tile indices lie to the right. Running
         // right decreases the character's angle for the same reason.
         angle = -fraction * Mathf.PI * 2f;
@@ -2011,7 +2011,7 @@ public class GameScript : MonoBehaviour
         GameManager gameManager = Singleton<GameManager>.Instance;
         // With no stars in the level this is 0/0 in float, which gives NaN. Every comparison with
         // NaN is false, so the result is 0 stars.
-        float collectedPart = (float)gameManager.currentLevelNumOfStars / (float)gameManager.totalLevelNumOfStas;
+        float collectedPart = (float)gameManager.currentLevelNumOfStars / gameManager.totalLevelNumOfStas;
         if (collectedPart >= AppConfigurationScript.GAME_STAR3_PLACE)
         {
             return 3;

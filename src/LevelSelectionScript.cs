@@ -38,7 +38,7 @@ public class LevelSelectionScript : MonoBehaviour
 			rectTransform.sizeDelta = new Vector2(rect.width, rect.height);
 
 			//calculate number of rows
-			int numOfRows = (int)Mathf.Ceil((float)Constants.NUM_OF_LEVELS_IN_WORLD/(float)NUM_OF_LEVELS_IN_ROW);
+			int numOfRows = (int)Mathf.Ceil((float)Constants.NUM_OF_LEVELS_IN_WORLD/NUM_OF_LEVELS_IN_ROW);
 
 			//calculate offsets
 			float paddingTop = rectTransform.rect.height * PADDING_TOP;

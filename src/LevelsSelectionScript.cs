@@ -81,7 +81,7 @@ public class LevelsSelectionScript : MonoBehaviour {
 
 			else if (texts[i].name == "LevelNameText")
 			{
-				mLevelNameText = texts[i] as Text;
+				mLevelNameText = texts[i];
 			}
 		}
 
@@ -99,7 +99,7 @@ public class LevelsSelectionScript : MonoBehaviour {
 			
 			// Each world is offset one scaled canvas width to the right of the previous one, so
 			// world i sits i widths along the scroll panel.
-			worlds[i].transform.Translate(Vector2.right * mWorldsSelectionCanvas.rect.width * mWorldsSelectionCanvas.transform.localScale.x * (float)i);
+			worlds[i].transform.Translate(Vector2.right * mWorldsSelectionCanvas.rect.width * mWorldsSelectionCanvas.transform.localScale.x * i);
 
 			worlds[i].GetComponentInChildren<LevelSelectionScript>().Initialize(mWorldsSelectionCanvas.rect, i);
 		}
@@ -202,7 +202,7 @@ public class LevelsSelectionScript : MonoBehaviour {
 		float requestedAngle = minDistanceWorldIndex * 90 + distanceNotABS[minDistanceWorldIndex] * 90 / worldsDistanceForBK + 10;
 		// LerpAngle takes the short way round at 360, and the deltaTime factor of 10 makes it
 		// trail the swipe smoothly.
-		mDelayedAngle = Mathf.LerpAngle(mDelayedAngle, requestedAngle, Time.deltaTime * 10);;
+		mDelayedAngle = Mathf.LerpAngle(mDelayedAngle, requestedAngle, Time.deltaTime * 10);
 		
 		// The title slides opposite to the world's offset, eight times as far.
 		mLevelNameText.transform.localPosition = new Vector2(-distanceNotABS[minDistanceWorldIndex] * 8, mLevelNameText.transform.localPosition.y);

@@ -72,8 +72,7 @@ public class LocalStorage {
 
 	#region private functions
 	private static bool isFileExists() {
-		bool exists = File.Exists (GetDocumentsFile ());		
-		return exists;
+		return File.Exists (GetDocumentsFile ());
 	}
 		#endregion
 }

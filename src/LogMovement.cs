@@ -117,7 +117,6 @@ public class LogMovement : MonoBehaviour
 				}
 			}
 			else if(mCurrentMoveDirection.Equals(MoveDirection.Out)) {
-				float percent = Easing.EaseIn(animationTimeCounter, EasingType.Cubic);
 				logZPosition = (animationTimeCounter) * ((maxMoveRange - minMoveRange) / MOVE_OUT_TIME) + (minMoveRange);
 				if(animationTimeCounter > MOVE_OUT_TIME) {
 					animationTimeCounter = 0;

@@ -290,9 +290,7 @@ public class PlayerDataVO {
 				worldNode.AppendChild(childNode);
 			}
 		}
-		string XMLStr = XMLDoc.OuterXml;
-		string XMLStrEncrypted = SimpleAES.EncryptStringAES(XMLStr, AppConfigurationScript.SCREEN_SIZE_MAX);
-		return XMLStrEncrypted;
+		return SimpleAES.EncryptStringAES(XMLDoc.OuterXml, AppConfigurationScript.SCREEN_SIZE_MAX);
 	}
 
 	// ___________________________ Classes

@@ -329,9 +329,9 @@ public class TaperScript : MonoBehaviour
 				int tapersPerLevel = mTaperParams.moveParams.taperIndex % Singleton<GameManager>.Instance.currentLevelData.taperPerFloor;
 				// This gives the segment's fraction of a full turn. For example, index 13 with 8
 				// segments per floor gives 13 % 8 = 5, so 5 / 8 = 0.625 of a turn.
-				float tmp = (float)(tapersPerLevel % Singleton<GameManager>.Instance.currentLevelData.taperPerFloor) / (float)Singleton<GameManager>.Instance.currentLevelData.taperPerFloor;
+				float tmp = (float)(tapersPerLevel % Singleton<GameManager>.Instance.currentLevelData.taperPerFloor) / Singleton<GameManager>.Instance.currentLevelData.taperPerFloor;
 				// Calculate the angle of a taper width in the current level
-				float taperAngle = 2 * Mathf.PI / (float)Singleton<GameManager>.Instance.currentLevelData.taperPerFloor;
+				float taperAngle = 2 * Mathf.PI / Singleton<GameManager>.Instance.currentLevelData.taperPerFloor;
 				// This is the segment's own resting angle around the tower. It is negative, so it
 				// matches the direction in which posCounter is subtracted below.
 				float totalAngle = -tmp * Mathf.PI * 2;
@@ -560,7 +560,7 @@ public class TaperScript : MonoBehaviour
 				pTaperMoveParams.timeCounter = 0;
 				pTaperMoveParams.mMoveDirection = TaperUtils.MoveDirection.In;
 				//Taper inner part
-				mTaperFloorForInOutTaper = Instantiate (mTaperFloor) as GameObject;
+				mTaperFloorForInOutTaper = Instantiate (mTaperFloor);
 				mTaperFloorForInOutTaper.transform.parent = mTaperFloor.transform.parent;
 				mTaperFloorForInOutTaper.transform.position = mTaperFloor.transform.position;
 				mTaperFloorForInOutTaper.transform.eulerAngles = mTaperFloor.transform.eulerAngles;

@@ -23,19 +23,19 @@ public class WelcomeScreenScript : MonoBehaviour {
         {
             if (buttons[i].name == "GooglePlayButton")
             {
-                mGooglePlayButton = buttons[i].gameObject.gameObject;
+                mGooglePlayButton = buttons[i].gameObject;
             }
             else if (buttons[i].name == "GameCenterButton")
             {
-                mGameCenterButton = buttons[i].gameObject.gameObject;
+                mGameCenterButton = buttons[i].gameObject;
             }
             else if (buttons[i].name == "GooglePlayAchievementButton")
             {
-                mGoogleAchievementButton = buttons[i].gameObject.gameObject;
+                mGoogleAchievementButton = buttons[i].gameObject;
             }
             else if (buttons[i].name == "GooglePlayLeaderboardButton")
             {
-                mGoogleLeaderboardButton = buttons[i].gameObject.gameObject;
+                mGoogleLeaderboardButton = buttons[i].gameObject;
             }
         }
 

@@ -39,7 +39,6 @@ public class WorldFinishCanvas : MonoBehaviour
         //set canvas data
 		if (mHeaderText != null)
 		{
-			string[] worldsNames = LangScript.getString("LEVELS_SCREEN__WORLDS_NAMES").Split(new char[]{','});
 			mHeaderText.text = LangScript.getString("WORLD_COMPLETED");
 
 			if (GameManager.Instance.currentWorld == Constants.NUM_OF_WORLDS - 1)
