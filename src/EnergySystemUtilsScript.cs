@@ -133,9 +133,9 @@ public class EnergySystemUtilsScript : Singleton<EnergySystemUtilsScript>
     /// </summary>
     public static double getNumOfSecondsToNextGrant()
     {
-        System.DateTime time1 = System.DateTime.FromBinary(Singleton<GameManager>.Instance.playerData.energySystem.lastGrantTime);
-        System.DateTime time2 = System.DateTime.Now;
-        System.TimeSpan diff = time2.Subtract(time1);
+        System.DateTime lastGrant = System.DateTime.FromBinary(Singleton<GameManager>.Instance.playerData.energySystem.lastGrantTime);
+        System.DateTime now = System.DateTime.Now;
+        System.TimeSpan diff = now.Subtract(lastGrant);
 
         return (Singleton<GameManager>.Instance.playerData.energySystem.fillRateMin * 60) - diff.TotalSeconds;
     }
@@ -146,27 +146,27 @@ public class EnergySystemUtilsScript : Singleton<EnergySystemUtilsScript>
     /// </summary>
     private bool energyCheck()
     {
-        bool flag = false;
+        bool livesPending = false;
 
         if (Singleton<GameManager>.Instance.playerData.energySystem.currentCount < Singleton<GameManager>.Instance.playerData.energySystem.maxCount)
         {
             //some time has passed since last grant
-            System.DateTime time1 = System.DateTime.FromBinary(Singleton<GameManager>.Instance.playerData.energySystem.lastGrantTime);
-            System.DateTime time2 = System.DateTime.Now;
-            System.TimeSpan diff = time2.Subtract(time1);
+            System.DateTime lastGrant = System.DateTime.FromBinary(Singleton<GameManager>.Instance.playerData.energySystem.lastGrantTime);
+            System.DateTime now = System.DateTime.Now;
+            System.TimeSpan diff = now.Subtract(lastGrant);
 
             //there is onew or more lives to grant 
-            uint tmpLives = (uint)(diff.TotalMinutes / Singleton<GameManager>.Instance.playerData.energySystem.fillRateMin);
-            if (tmpLives > 0)
+            uint livesToGrant = (uint)(diff.TotalMinutes / Singleton<GameManager>.Instance.playerData.energySystem.fillRateMin);
+            if (livesToGrant > 0)
             {
-                Singleton<GameManager>.Instance.playerData.energySystem.currentCount += tmpLives;
+                Singleton<GameManager>.Instance.playerData.energySystem.currentCount += livesToGrant;
                 if (Singleton<GameManager>.Instance.playerData.energySystem.currentCount >= Singleton<GameManager>.Instance.playerData.energySystem.maxCount)
                 {
                     // Extra lives are dropped at the cap, and lastGrantTime is not advanced.
                     Singleton<GameManager>.Instance.playerData.energySystem.currentCount = Singleton<GameManager>.Instance.playerData.energySystem.maxCount;
                     Debug.Log("*** energyCheck, enegy is now full!");
 
-                    flag = false;
+                    livesPending = false;
                 }
                 else
                 {
@@ -174,12 +174,12 @@ public class EnergySystemUtilsScript : Singleton<EnergySystemUtilsScript>
                     // Moves the grant time back by the unused part of the interval so no time is
                     // lost, e.g. 75 min at 30 leaves 15 min counted toward the next life.
                     double remainder = totalSeconds % (Singleton<GameManager>.Instance.playerData.energySystem.fillRateMin * 60);
-                    System.DateTime tmpTime = time2.AddSeconds(-remainder);
-                    Singleton<GameManager>.Instance.playerData.energySystem.lastGrantTime = tmpTime.ToBinary();
+                    System.DateTime newGrantTime = now.AddSeconds(-remainder);
+                    Singleton<GameManager>.Instance.playerData.energySystem.lastGrantTime = newGrantTime.ToBinary();
 
                     if (Singleton<GameManager>.Instance.playerData.energySystem.currentCount < Singleton<GameManager>.Instance.playerData.energySystem.maxCount)
                     {
-                        flag = true;
+                        livesPending = true;
                     }
                 }
 
@@ -187,7 +187,7 @@ public class EnergySystemUtilsScript : Singleton<EnergySystemUtilsScript>
             }
             else
             {
-                flag = true;
+                livesPending = true;
             }
         }
         else
@@ -195,6 +195,6 @@ public class EnergySystemUtilsScript : Singleton<EnergySystemUtilsScript>
             Debug.Log("*** energyCheck , already have full energy");
         }
 
-        return flag;
+        return livesPending;
     }
 }

@@ -69,8 +69,8 @@ public class EventManagerScript : Singleton<EventManagerScript>
     public const string EVENT__GAME_TIME_TICK = "event_gameTimeTick";
     public const string EVENT__GAME_TIME_ADDED = "event_gameTimmeAdded";
 
-    public class FloatEvent : UnityEvent<object> { };
-    private Dictionary<string, FloatEvent> eventDictionary;
+    public class ObjectEvent : UnityEvent<object> { };
+    private Dictionary<string, ObjectEvent> eventDictionary;
 
     /// <summary>
     /// The dictionary is built in the constructor, so listeners can register before any Unity
@@ -82,7 +82,7 @@ public class EventManagerScript : Singleton<EventManagerScript>
     {
         if (eventDictionary == null)
         {
-            eventDictionary = new Dictionary<string, FloatEvent>();
+            eventDictionary = new Dictionary<string, ObjectEvent>();
         }
     }
 
@@ -92,14 +92,14 @@ public class EventManagerScript : Singleton<EventManagerScript>
     /// </summary>
     public void StartListening(string eventName, UnityAction<object> listener)
     {
-        FloatEvent thisEvent = null;
+        ObjectEvent thisEvent = null;
         if (eventDictionary.TryGetValue(eventName, out thisEvent))
         {
             thisEvent.AddListener(listener);
         }
         else
         {
-            thisEvent = new FloatEvent();
+            thisEvent = new ObjectEvent();
             thisEvent.AddListener(listener);
             eventDictionary.Add(eventName, thisEvent);
         }
@@ -110,7 +110,7 @@ public class EventManagerScript : Singleton<EventManagerScript>
     /// </summary>
     public void StopListening(string eventName, UnityAction<object> listener)
     {
-        FloatEvent thisEvent = null;
+        ObjectEvent thisEvent = null;
         if (eventDictionary.TryGetValue(eventName, out thisEvent))
         {
             thisEvent.RemoveListener(listener);
@@ -123,7 +123,7 @@ public class EventManagerScript : Singleton<EventManagerScript>
     /// </summary>
     public void TriggerEvent(string eventName, object obj = null)
     {
-        FloatEvent thisEvent = null;
+        ObjectEvent thisEvent = null;
         if (eventDictionary.TryGetValue(eventName, out thisEvent))
         {
             thisEvent.Invoke(obj);

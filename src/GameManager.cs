@@ -293,15 +293,15 @@ public class GameManager : Singleton<GameManager>
     public void LoadData()
     {
         Debug.Log("Loading data");
-        string uiData = LocalStorage.LoadPlayerData();
+        string savedData = LocalStorage.LoadPlayerData();
         // An empty string means nothing was saved yet, and the default player data is kept.
-        if (uiData.Length > 0)
+        if (savedData.Length > 0)
         {
-             mPlayerData.LoadFromString(uiData);
+             mPlayerData.LoadFromString(savedData);
         }
     }
 
-    public void gameFinished(bool isWinner, bool looseLife, int numOfStars, CheckPointDataVO checkPoint, int mNumOfExplotionsWithShield)
+    public void gameFinished(bool isWinner, bool looseLife, int numOfStars, CheckPointDataVO checkPoint, int numOfExplotionsWithShield)
     {
         bool nextWorld = true;
 
@@ -309,7 +309,7 @@ public class GameManager : Singleton<GameManager>
         Destroy(mGameScript);
 
         // Shield explosions add up across every attempt at the level, won or lost.
-        playerData.worldsInfo[currentWorld].levels[currentLevelInWorld].explodeWithShield += mNumOfExplotionsWithShield;
+        playerData.worldsInfo[currentWorld].levels[currentLevelInWorld].explodeWithShield += numOfExplotionsWithShield;
 
         playerData.rateUsSystem.numOfGamesSinceLastShown++;
         playerData.rateUsSystem.lastGameWon = isWinner;

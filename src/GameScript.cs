@@ -646,9 +646,9 @@ public class GameScript : MonoBehaviour
             if (taperIndex < tapers.Length)
             {
                 tapers[taperIndex].itemParams = itemParams;
-                // Item type 1 counts toward the level's star total, which sets the denominator of
-                // the star rating.
-                if (itemType == 1)
+                // Coins count toward the level's star total, which sets the denominator of the star
+                // rating.
+                if (itemParams.itemType == TaperItemParamsVO.ItemType.Coin)
                 {
                     Singleton<GameManager>.Instance.totalLevelNumOfStas++;
                 }

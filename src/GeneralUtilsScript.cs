@@ -13,10 +13,10 @@ public class GeneralUtilsScript : MonoBehaviour {
 	public static JSONNode GetLevelNode(int levelId) {
 
 		JSONNode levelNode = null;
-		for (int levelsCount = 0; levelsCount < Singleton<GameManager>.Instance.levelsDefinition["levels"].Count; levelsCount++) {
-			int levelsLevelId = Singleton<GameManager>.Instance.levelsDefinition["levels"][levelsCount]["id"].AsInt;
+		for (int levelsIndex = 0; levelsIndex < Singleton<GameManager>.Instance.levelsDefinition["levels"].Count; levelsIndex++) {
+			int levelsLevelId = Singleton<GameManager>.Instance.levelsDefinition["levels"][levelsIndex]["id"].AsInt;
 			if (levelsLevelId == levelId) {
-				levelNode = Singleton<GameManager>.Instance.levelsDefinition["levels"][levelsCount];
+				levelNode = Singleton<GameManager>.Instance.levelsDefinition["levels"][levelsIndex];
 				break;
 			}					
 		}	

@@ -13,20 +13,20 @@ public class LevelSelectionScript : MonoBehaviour
 	private bool hasStarted = false;
 	private bool initialized = false;
 
-	private Rect tmpRect;
-	private int tmpWorldIndex;
+	private Rect pendingRect;
+	private int pendingWorldIndex;
 
 	void Start () 
 	{
 		hasStarted = true;
 		// Initialize called before Start only stores its arguments; the stored ones are applied
 		// here once.
-		Initialize(tmpRect, tmpWorldIndex);
+		Initialize(pendingRect, pendingWorldIndex);
 	}
 
-	void onLevelClick(int a)
+	void onLevelClick(int levelIndex)
 	{
-		Debug.Log("Level click " + a);
+		Debug.Log("Level click " + levelIndex);
 	}
 
 	public void Initialize(Rect rect, int worldIndex)
@@ -96,8 +96,8 @@ public class LevelSelectionScript : MonoBehaviour
 		}
 		else
 		{
-			tmpRect = rect;
-			tmpWorldIndex = worldIndex;
+			pendingRect = rect;
+			pendingWorldIndex = worldIndex;
 		}
 	}
 }

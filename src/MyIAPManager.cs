@@ -71,8 +71,8 @@ public class MyIAPManager : Singleton<MyIAPManager>, IStoreListener
 	}
 	
 	//define what happens when a purchase fails
-	public void OnPurchaseFailed (Product i, PurchaseFailureReason p) {
-		Debug.Log("Purchase failed: " + p.ToString());
+	public void OnPurchaseFailed (Product product, PurchaseFailureReason failureReason) {
+		Debug.Log("Purchase failed: " + failureReason.ToString());
 		Singleton<EventManagerScript>.Instance.TriggerEvent(EventManagerScript.EVENT__IN_APP_PURCHASE_COMPLETE, false);
 	}
 	

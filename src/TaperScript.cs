@@ -15,7 +15,7 @@ public class TaperScript : MonoBehaviour
 	private static float TAPER_IN_POSITION = -0.35f;
 	public GameObject towerGameObject;
 	public int floorIndex;
-	private float tmpCounter = 0;
+	private float sideMovementCounter = 0;
 
 	// Taper split GameObject
 	public GameObject mItemGameObject;
@@ -326,36 +326,36 @@ public class TaperScript : MonoBehaviour
 				 * 
 				 */
 				//Horizontal movement calculation for right and left movementType
-				int tapersPerLevel = mTaperParams.moveParams.taperIndex % Singleton<GameManager>.Instance.currentLevelData.taperPerFloor;
+				int taperIndexInFloor = mTaperParams.moveParams.taperIndex % Singleton<GameManager>.Instance.currentLevelData.taperPerFloor;
 				// This gives the segment's fraction of a full turn. For example, index 13 with 8
 				// segments per floor gives 13 % 8 = 5, so 5 / 8 = 0.625 of a turn.
-				float tmp = (float)(tapersPerLevel % Singleton<GameManager>.Instance.currentLevelData.taperPerFloor) / Singleton<GameManager>.Instance.currentLevelData.taperPerFloor;
+				float turnFraction = (float)(taperIndexInFloor % Singleton<GameManager>.Instance.currentLevelData.taperPerFloor) / Singleton<GameManager>.Instance.currentLevelData.taperPerFloor;
 				// Calculate the angle of a taper width in the current level
 				float taperAngle = 2 * Mathf.PI / Singleton<GameManager>.Instance.currentLevelData.taperPerFloor;
 				// This is the segment's own resting angle around the tower. It is negative, so it
 				// matches the direction in which posCounter is subtracted below.
-				float totalAngle = -tmp * Mathf.PI * 2;
+				float totalAngle = -turnFraction * Mathf.PI * 2;
 
 				//Calculate the new angle depending of the current movement direction
 				float posCounter = 0f;
 				if (mTaperParams.moveParams.mMoveDirection.Equals (TaperUtils.MoveDirection.Right)) {
-					// tmpCounter counts progress in full turns and is shared by both directions,
-					// so reversing retraces exactly the same path.
-					tmpCounter += Time.deltaTime * mHorizontalMovementHeightPerSec / 10;
-					posCounter = tmpCounter * Mathf.PI * 2;
+					// sideMovementCounter counts progress in full turns and is shared by both
+					// directions, so reversing retraces exactly the same path.
+					sideMovementCounter += Time.deltaTime * mHorizontalMovementHeightPerSec / 10;
+					posCounter = sideMovementCounter * Mathf.PI * 2;
 					angle = totalAngle - (posCounter);
 					angle = angle % (Mathf.PI * 2);
 					// Past movementLength segment widths the angle is clamped and the direction
-					// reverses. tmpCounter is not clamped, so the overshoot from that frame is
-					// walked back first.
+					// reverses. sideMovementCounter is not clamped, so the overshoot from that frame
+					// is walked back first.
 					if (posCounter > (taperAngle * mTaperParams.moveParams.movementLength)) {
 						// If we reach the max angle allowed, start going backwards
 						angle = totalAngle - (taperAngle * mTaperParams.moveParams.movementLength);
 						mTaperParams.moveParams.mMoveDirection = TaperUtils.MoveDirection.Left;
 					}
 				} else {
-					tmpCounter -= Time.deltaTime * mHorizontalMovementHeightPerSec / 10;
-					posCounter = tmpCounter * Mathf.PI * 2;
+					sideMovementCounter -= Time.deltaTime * mHorizontalMovementHeightPerSec / 10;
+					posCounter = sideMovementCounter * Mathf.PI * 2;
 					angle = totalAngle - (posCounter);
 					angle = angle % (Mathf.PI * 2);
 					// Reaching posCounter of zero or below means the segment is back at its

@@ -29,12 +29,12 @@ public class TaperTriggerParamsVO {
 	/// and fails on null.
 	/// </summary>
 	public override bool Equals(object otherObj) {
-		TaperTriggerParamsVO moveParams = (TaperTriggerParamsVO)otherObj;
-		if (isActive == moveParams.isActive &&
-			triggerOnce == moveParams.triggerOnce &&
-			triggerHeight == moveParams.triggerHeight &&
-			triggerIndex == moveParams.triggerIndex &&
-			initiallyOn == moveParams.initiallyOn) {
+		TaperTriggerParamsVO triggerParams = (TaperTriggerParamsVO)otherObj;
+		if (isActive == triggerParams.isActive &&
+			triggerOnce == triggerParams.triggerOnce &&
+			triggerHeight == triggerParams.triggerHeight &&
+			triggerIndex == triggerParams.triggerIndex &&
+			initiallyOn == triggerParams.initiallyOn) {
 			return true;
 		}
 		return false;

@@ -81,15 +81,15 @@ public class WelcomeScreenScript : MonoBehaviour {
 
     public void OnShowAnimationFinished()
     {
-        GameObject gameScene = GameObject.Find("OpeningScreensScene");
-        OpneningScreensScript openingScreenScript = gameScene.GetComponent<OpneningScreensScript>();
+        GameObject openingObject = GameObject.Find("OpeningScreensScene");
+        OpneningScreensScript openingScreenScript = openingObject.GetComponent<OpneningScreensScript>();
         openingScreenScript.OnShowWelcomeScreenAnimationFinished();
     }
 
     public void OnHideAnimationFinished()
     {
-        GameObject gameScene = GameObject.Find("OpeningScreensScene");
-        OpneningScreensScript openingScreenScript = gameScene.GetComponent<OpneningScreensScript>();
+        GameObject openingObject = GameObject.Find("OpeningScreensScene");
+        OpneningScreensScript openingScreenScript = openingObject.GetComponent<OpneningScreensScript>();
         openingScreenScript.OnOpeningScreenAnimationFinished();
     }
 
