@@ -647,7 +647,7 @@ public class TaperScript : MonoBehaviour
 	private void setLog (TaperLogParamsVO taperLogParams)
 	{
 		// This starts Active only when a trigger is linked and its initial state is Active. With
-		// triggerIndex zero it stays WaitingForTrigger, and line 585 still sets it moving.
+		// triggerIndex zero it stays WaitingForTrigger, and the check below still sets it moving.
 		taperLogParams.state = taperLogParams.triggerIndex != 0 && taperLogParams.triggerInitialState == TaperLogParamsVO.State.Active ? TaperLogParamsVO.State.Active : TaperLogParamsVO.State.WaitingForTrigger;
 		if (taperLogParams.isActive) {
 			if (mLogGameObject != null) {
